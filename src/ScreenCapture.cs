@@ -1,0 +1,9 @@
+using UnityEngine;
+
+using UnityEngine.UI;
+
+/// <summary>
+/// Empty component with no behaviour.
+/// </summary>
+public class ScreenCapture : MonoBehaviour {
+}
