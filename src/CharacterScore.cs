@@ -3,6 +3,7 @@ using System.Collections;
 using Photon;
 using TELLAFEN;
 using ExitGames.Client.Photon;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
 /// Each stat uses -1 to mean "not read yet" and is loaded lazily from the owner's player

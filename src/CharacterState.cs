@@ -5,6 +5,7 @@ using Photon;
 using QuickPool;
 using TELLAFEN;
 using ExitGames.Client.Photon;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public class CharacterState : PunBehaviour {
 	[SerializeField] private Transform spawnEffectPrefab;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using Photon;
 using ExitGames.Client.Photon;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public class CharacterTeam : PunBehaviour {
 	[SerializeField] private CharacterTeamType team = CharacterTeamType.NONE;

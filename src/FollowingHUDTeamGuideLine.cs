@@ -52,7 +52,7 @@ public class FollowingHUDTeamGuideLine : MonoBehaviour
         // until both teams are known neither guide is switched.
         if (RealtimeNetworkManager.Instance.GameplayMode == GameplayModeType.TEAM_DEATHMATCH)
         {
-            if (targetCharacterTeam != null && targetCharacterTeam.Team != TeamType.Nothing && local0thCharacterTeam != null && local0thCharacterTeam.Team != TeamType.Nothing)
+            if (targetCharacterTeam != null && targetCharacterTeam.Team != CharacterTeamType.NONE && local0thCharacterTeam != null && local0thCharacterTeam.Team != CharacterTeamType.NONE)
             {
                 isColorAssigned = true;
 

@@ -13,6 +13,7 @@ public class ManagerLoader : MonoBehaviour {
 		{
 			Transform _managers=(Transform)GameObject.Instantiate(managersPrefabe);
 			_managers.name="Managers";
+			_managers.GetComponentInChildren<OutLog>().Init();
 			
 			
 			LanguageManager _lanManager=LanguageManager.Instance;

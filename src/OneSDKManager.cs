@@ -112,6 +112,7 @@ public class OneSDKManager : MonoBehaviour {
 	    UIManager.Instance.ShowCanvas("Loading Canvas");
 	    unityJC = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 	    currentActivity = unityJC.GetStatic<AndroidJavaObject>("currentActivity");
+	    oneSDKJO = new AndroidJavaObject(oneSDKClassName);
 	}
 		
     public void OpenLogin()

@@ -103,7 +103,7 @@ public class ScoreBoardController : Photon.PunBehaviour
 				battleResult.playerName = characterScore.GetComponent<CharacterName> ().NickName;
 				battleResult.isMine = characterScore == ((GameObject)PhotonNetwork.player.TagObject).GetComponent<CharacterScore> ();
 				CharacterTeamType myTeamType = ((GameObject)PhotonNetwork.player.TagObject).GetComponent<CharacterTeam> ().Team;
-                if (myTeamType != CharacterTeamType.TEAM_UNDEFINED && myTeamType == characterScore.GetComponent<CharacterTeam> ().Team)
+                if (myTeamType != CharacterTeamType.NONE && myTeamType == characterScore.GetComponent<CharacterTeam> ().Team)
 				{
 					battleResult.belongsToWinnerTeam = DoesMyTeamWin;
 					battleResult.belongsToLoserTeam = DoesMyTeamLose;

@@ -657,7 +657,7 @@ public class WebRequestManager : MonoBehaviour
 
                 JsonData _data = JsonMapper.ToObject(_request.downloadHandler.text);
 
-                if (_data.Contains("pid") == false || _data.Contains("coins") == false)
+                if (_data.ContainsKey("pid") == false || _data.ContainsKey("coins") == false)
                 {
                     if (onFailure != null)
                     {
@@ -735,7 +735,7 @@ public class WebRequestManager : MonoBehaviour
 
                 JsonData _data = JsonMapper.ToObject(_request.downloadHandler.text);
 
-                if (_data.Contains("pid") == false || _data.Contains("coins") == false)
+                if (_data.ContainsKey("pid") == false || _data.ContainsKey("coins") == false)
                 {
                     if (retryVerifyPurchaseAndroid == false)
                     {
@@ -873,8 +873,8 @@ public class WebRequestManager : MonoBehaviour
 
                 JsonData _data = JsonMapper.ToObject(_request.downloadHandler.text);
 
-                if (onSuccess != null && _data.Contains("prevLevel") == true && _data.Contains("currLevel") == true
-                    && _data.Contains("currExp") == true && _data.Contains("nextExp") == true && _data.Contains("rewardExp") == true )
+                if (onSuccess != null && _data.ContainsKey("prevLevel") == true && _data.ContainsKey("currLevel") == true
+                    && _data.ContainsKey("currExp") == true && _data.ContainsKey("nextExp") == true && _data.ContainsKey("rewardExp") == true )
                 {
                     OutgameController.GameCompleteResultData _resultData = new OutgameController.GameCompleteResultData();
                     _resultData.previousLevel = (int)_data["prevLevel"];
@@ -964,7 +964,7 @@ public class WebRequestManager : MonoBehaviour
         ResponseData _response = new ResponseData();
         _response.status = (int)_jsonData["status"];
         _response.message = _jsonData["message"].ToString();
-        if (_jsonData.Contains("data") == true)
+        if (_jsonData.ContainsKey("data") == true)
         {
             _response.data = _jsonData["data"];
         }
@@ -990,7 +990,7 @@ public class WebRequestManager : MonoBehaviour
         PlayerProfileInfo _player = new PlayerProfileInfo();
         _player.id = (int)_data["id"];
         _player.uuid = _data["uuid"].ToString();
-        if (_data.Contains("nickname") == true)
+        if (_data.ContainsKey("nickname") == true)
         {
             _player.nickname = _data["nickname"].ToString();
         }
@@ -1000,7 +1000,7 @@ public class WebRequestManager : MonoBehaviour
         }        
         _player.level = (int)_data["level"];
         _player.experiences = (int)_data["experiences"];
-        if (_data.Contains("maxExp") == true)
+        if (_data.ContainsKey("maxExp") == true)
         {
             _player.maxExp = (int)_data["maxExp"];
         }

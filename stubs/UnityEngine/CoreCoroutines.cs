@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine (UnityEngine): what a coroutine can wait for (Coroutine, WaitForSeconds,
+// WaitForEndOfFrame, AsyncOperation, CustomYieldInstruction), resumed by the frame loop.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class YieldInstruction { }
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour owner;
+		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal object wait;
+		internal int readyFrame;
+		internal double until;
+		internal bool atEndOfFrame;
+		internal bool done;
+
+		internal Coroutine() { }
+	}
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal readonly float seconds;
+		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+	}
+
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+	// Done when isDone answers true; the code that makes one (scene loads, web requests) says when.
+	public class AsyncOperation : YieldInstruction
+	{
+		internal Func<bool> doneWhen;
+
+		public virtual bool isDone { get { return doneWhen == null || doneWhen(); } }
+	}
+
+	// Waits while keepWaiting answers true (an IEnumerator, as the engine treats it).
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+		public object Current { get { return null; } }
+		public bool MoveNext() { return keepWaiting; }
+		public virtual void Reset() { }
+	}
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The engine stand-in is one world per process: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A test's host: the game server stand-in on 127.0.0.1 and a fresh engine stand-in with the
+/// lobby scene registered, as the start sets them up.
+/// </summary>
+public class GameHost : IDisposable
+{
+	public readonly ApiServer Server = new ApiServer(ApiServer.FreePort());
+
+	public GameHost()
+	{
+		Server.Start();
+		WebRequestManager.loginUrl = Server.Url;
+		WebRequestManager.apiUrl = Server.Url;
+		RenvevoStatisticsUtil.statisticsUrl = Server.Url + "statistics";
+		EngineHost.Reset();
+		OutgameScene.Register();
+	}
+
+	/// <summary>Loads the lobby and logs in behind ReadyToLogin's tamper check, as the start does.</summary>
+	public void EnterLobby()
+	{
+		SceneManager.LoadScene("Outgame");
+		EngineHost.RunFrames(3);
+		ServerNetworkManager.Instance.Login(Find<OutgameController>().RetrieveAuthKey, reason => { });
+		EngineHost.RunFor(2f);
+	}
+
+	public static T Find<T>() where T : UnityEngine.Object
+	{
+		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	/// <summary>The text a view's serialized Text field shows.</summary>
+	public static string Text(object view, string field)
+	{
+		return SceneKit.Get<Text>(view, field).text;
+	}
+
+	/// <summary>The texts of the open alerts, oldest first.</summary>
+	public static string[] Alerts()
+	{
+		return UnityEngine.Object.FindObjectsOfType<UIPopupAlert>().Select(a => Text(a, "contentText")).ToArray();
+	}
+
+	public static string Local(string key)
+	{
+		return SmartLocalization.LanguageManager.Instance.GetTextValue(key);
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		Server.Dispose();
+	}
+}
