@@ -33,7 +33,7 @@ public static class OutgameScene
 		SceneKit.Make<OutLog>("OutLog", managers);
 		SoundManager sound = SceneKit.Make<SoundManager>("SoundManager", managers);
 		List<AudioSource> bgmForMaps = SceneKit.Get<List<AudioSource>>(sound, "bgmForMaps");
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < 5; i++)
 		{
 			bgmForMaps.Add(SceneKit.Make<AudioSource>("BGM Map " + i, sound.transform));
 		}
@@ -45,10 +45,13 @@ public static class OutgameScene
 		SceneKit.Set(SceneKit.Make<ManagerLoader>("ManagerLoader"), "managersPrefabe", Managers());
 
 		GameObject loading = SceneKit.Make<UIViewLoading>("Loading Canvas").gameObject;
-		UIViewFadeHUD fade = SceneKit.Make<UIViewFadeHUD>("Fade Canvas");
+		// The fade view stays active (the lobby finds it by type) while its canvas is hidden.
+		Transform fadeCanvas = SceneKit.Make<RectTransform>("Fade Canvas");
+		UIViewFadeHUD fade = SceneKit.Make<UIViewFadeHUD>("UIViewFadeHUD");
+		SceneKit.Set(fade, "fadeImage", SceneKit.Make<Image>("Fade Image", fadeCanvas));
 		Transform popups = SceneKit.Make<RectTransform>("Popup Canvas");
 		UIManager ui = SceneKit.Make<UIManager>("UIManager");
-		SceneKit.Get<List<GameObject>>(ui, "canvases").AddRange(new[] { loading, fade.gameObject, popups.gameObject });
+		SceneKit.Get<List<GameObject>>(ui, "canvases").AddRange(new[] { loading, fadeCanvas.gameObject, popups.gameObject });
 		SceneKit.Set(ui, "alertPrefab", SceneKit.Prefab<UIPopupAlert>("Alert"));
 		SceneKit.Set(ui, "alertWithoutCancelPrefab", SceneKit.Prefab<UIPopupAlert>("Alert Without Cancel"));
 
@@ -59,14 +62,20 @@ public static class OutgameScene
 		{
 			plates.Add(Sprite.Create(null, new Rect(), new Vector2()));
 		}
+		// The battle button's label, localized at Start, and the FPS/ping label.
+		SceneKit.Make<Text>("Battle Label", main.transform).gameObject.AddComponent<TextLocalization>().key = "UI.Start.Ranked";
+		SceneKit.Make<Text>("PingFPS", main.transform).gameObject.AddComponent<PingFPS>();
 		List<ListItemKDA> rows = SceneKit.Get<List<ListItemKDA>>(SceneKit.Get<UIPopupResult>(controller, "uiPopupResult"), "kdaList");
 		for (int i = 0; i < 4; i++)
 		{
 			rows.Add(SceneKit.Make<ListItemKDA>("KDA " + i, popups));
 		}
 
-		SceneKit.Set(SceneKit.Make<UIPopupInventory>("UIPopupInventory", popups), "listItemHeroPrefab", SceneKit.Prefab<ListItemHero>("List Item Hero").transform);
+		UIPopupInventory inventory = SceneKit.Make<UIPopupInventory>("UIPopupInventory", popups);
+		SceneKit.Set(inventory, "listItemHeroPrefab", SceneKit.Prefab<ListItemHero>("List Item Hero").transform);
+		Tabs(SceneKit.Get<UITab>(inventory, "uiTab"), 2); // heroes, boxes
 		UIPopupShop shop = SceneKit.Make<UIPopupShop>("UIPopupShop", popups);
+		Tabs(SceneKit.Get<UITab>(shop, "uiTab"), 2); // boxes, coins
 		SceneKit.Set(shop, "listItemBoxPrefab", SceneKit.Prefab<ListItemBox>("List Item Box").transform);
 		SceneKit.Set(shop, "listItemCoinPrefab", SceneKit.Prefab<ListItemCoin>("List Item Coin").transform);
 		SceneKit.Make<UIPopupOption>("UIPopupOption", popups);
@@ -77,5 +86,20 @@ public static class OutgameScene
 		SceneKit.Make<OneSDKManager>("OneSDKManager");
 		SceneKit.Activate();
 		loading.SetActive(false); // shown while a request runs
+	}
+
+	/// <summary>A tab strip's buttons and contents, one pair per tab.</summary>
+	static void Tabs(UITab tab, int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			SceneKit.Get<List<Transform>>(tab, "tabContents").Add(SceneKit.Make<RectTransform>("Tab Content " + i, tab.transform));
+			SceneKit.Get<List<UITab.TabButton>>(tab, "tabButtons").Add(new UITab.TabButton
+			{
+				background = SceneKit.Make<Image>("Tab " + i, tab.transform),
+				text = SceneKit.Make<Text>("Tab Text " + i, tab.transform),
+				icon = SceneKit.Make<Image>("Tab Icon " + i, tab.transform),
+			});
+		}
 	}
 }

@@ -1,6 +1,3 @@
-using ExitGames.Client.Photon;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
-
 /// <summary>
 /// HP and additional (mech) HP of each character, kept in its owner's player properties under
 /// "hp" and "hp_additional" plus the character ID. A key that was never set reads as 0.
@@ -14,12 +11,12 @@ public static class HPExtensions
 
 	public static void SetHP(this PhotonPlayer player, int characterID, int hp)
 	{
-		SetValue(player, hpKey + characterID.ToString(), hp);
+		ScoreExtensions.SetValue(player, hpKey + characterID.ToString(), hp);
 	}
 
 	public static int GetHP(this PhotonPlayer player, int characterID)
 	{
-		return GetValue(player, hpKey + characterID.ToString());
+		return ScoreExtensions.GetValue(player, hpKey + characterID.ToString());
 	}
 
 	#endregion
@@ -27,33 +24,12 @@ public static class HPExtensions
 
 	public static void SetAdditionalHP(this PhotonPlayer player, int characterID, int additionalHP)
 	{
-		SetValue(player, additionalHPKey + characterID.ToString(), additionalHP);
+		ScoreExtensions.SetValue(player, additionalHPKey + characterID.ToString(), additionalHP);
 	}
 
 	public static int GetAdditionalHP(this PhotonPlayer player, int characterID)
 	{
-		return GetValue(player, additionalHPKey + characterID.ToString());
-	}
-
-	#endregion
-	#region Private Methods
-
-	private static void SetValue(PhotonPlayer player, string key, int value)
-	{
-		player.SetCustomProperties(new Hashtable
-		{
-			{ key, value }
-		});
-	}
-
-	private static int GetValue(PhotonPlayer player, string key)
-	{
-		if (player == null || player.CustomProperties == null || !player.CustomProperties.ContainsKey(key))
-		{
-			return 0;
-		}
-
-		return (int) player.CustomProperties[key];
+		return ScoreExtensions.GetValue(player, additionalHPKey + characterID.ToString());
 	}
 
 	#endregion

@@ -79,12 +79,17 @@ public class OptionManager : MonoBehaviour
     }
 
     /// <summary>
-    /// English until a language is chosen; setting it counts as a choice.
+    /// English until a language is chosen; setting it counts as a choice and switches the texts
+    /// ("en", "zh-CHS", "zh-CHT"), which screens built after it show.
     /// </summary>
     public LanguageModeType Language
     {
         get { return (LanguageModeType)PlayerPrefs.GetInt(keyLanguage, (int)LanguageModeType.en); }
-        set { PlayerPrefs.SetInt(keyLanguage, (int)value); }
+        set
+        {
+            PlayerPrefs.SetInt(keyLanguage, (int)value);
+            SmartLocalization.LanguageManager.Instance.ChangeLanguage(value == LanguageModeType.en ? "en" : "zh-" + value.ToString().Substring(3).ToUpper());
+        }
     }
 
     public bool IsLanguageSelected

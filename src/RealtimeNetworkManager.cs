@@ -176,6 +176,15 @@ public class RealtimeNetworkManager : Photon.PunBehaviour
 
 		PhotonNetwork.player.NickName = ServerNetworkManager.Instance.NickName;
 
+		// The player's properties outlive a room: the last match's teams, states and scores of each
+		// character must not carry over into this one.
+		Hashtable lastMatch = new Hashtable();
+		foreach (object key in PhotonNetwork.player.CustomProperties.Keys)
+		{
+			lastMatch[key] = null;
+		}
+		PhotonNetwork.player.SetCustomProperties(lastMatch);
+
 		if (PhotonNetwork.connected)
 		{
 			JoinOrCreateRoom();

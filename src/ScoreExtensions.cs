@@ -75,7 +75,10 @@ public static class ScoreExtensions
 	#endregion
 	#region Private Methods
 
-	private static void SetValue(PhotonPlayer player, string key, int value)
+	/// <summary>
+	/// Shared by the other player-property extensions.
+	/// </summary>
+	internal static void SetValue(PhotonPlayer player, string key, int value)
 	{
 		player.SetCustomProperties(new Hashtable
 		{
@@ -83,11 +86,11 @@ public static class ScoreExtensions
 		});
 	}
 
-	private static int GetValue(PhotonPlayer player, string key)
+	internal static int GetValue(PhotonPlayer player, string key, int missing = 0)
 	{
 		if (player == null || player.CustomProperties == null || !player.CustomProperties.ContainsKey(key))
 		{
-			return 0;
+			return missing;
 		}
 
 		return (int) player.CustomProperties[key];

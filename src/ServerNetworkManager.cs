@@ -247,6 +247,7 @@ public class ServerNetworkManager : MonoBehaviour
                  {
                      MaxLevel = Int32.MaxValue;
                  }
+                showFPS = cfg.Contains("show_fps") && int.Parse(cfg["show_fps"].ToString()) == 1;
 
                 // min version
                 bool isMinimumVersionOK = true;
@@ -289,6 +290,7 @@ public class ServerNetworkManager : MonoBehaviour
                             tmpHero.isPossessed = false;
                             tmpHero.skinID = 1;
                             tmpHero.rank = avatar["ItemClass"].ToString();
+                            tmpHero.isHidden = (int)avatar["IsHidden"] == 1;
 
 
                             if (!string.IsNullOrEmpty(avatar["CustomData"].ToString()))
@@ -395,6 +397,7 @@ public class ServerNetworkManager : MonoBehaviour
                      BoxBundleModel _box = new BoxBundleModel();
                      _box.id = boxdata[i]["id"].ToString();
                      _box.givingAmount = (int)boxdata[i]["count"];
+                     _box.bonusAmount = (int)boxdata[i]["bonus"];
                      _box.price = (int)boxdata[i]["price"];
                      boxBundleList.Add(_box);
                  }
@@ -448,6 +451,7 @@ public class ServerNetworkManager : MonoBehaviour
                     _coin.id = coindata[i]["id"].ToString();
                     _coin.givingAmount = (int)coindata[i]["coins"];
                     _coin.priceInRealMoney = coindata[i]["price"].ToString();
+                    _coin.isRemovingAds = (int)coindata[i]["remove_ads"] == 1;
                     _coin.channel = channel;
                     coinBundleList.Add(_coin);
                 }

@@ -1,6 +1,3 @@
-using ExitGames.Client.Photon;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
-
 namespace TELLAFEN
 {
 	/// <summary>
@@ -13,22 +10,12 @@ namespace TELLAFEN
 
 		public static void SetState(this PhotonPlayer player, int characterID, CharacterStateType state)
 		{
-			player.SetCustomProperties(new Hashtable
-			{
-				{ stateKey + characterID.ToString(), (int) state }
-			});
+			ScoreExtensions.SetValue(player, stateKey + characterID.ToString(), (int) state);
 		}
 
 		public static CharacterStateType GetState(this PhotonPlayer player, int characterID)
 		{
-			string key = stateKey + characterID.ToString();
-
-			if (player == null || player.CustomProperties == null || !player.CustomProperties.ContainsKey(key))
-			{
-				return CharacterStateType.NONE;
-			}
-
-			return (CharacterStateType) System.Convert.ToInt32(player.CustomProperties[key]);
+			return (CharacterStateType) ScoreExtensions.GetValue(player, stateKey + characterID.ToString(), (int) CharacterStateType.NONE);
 		}
 	}
 }

@@ -1,6 +1,3 @@
-using ExitGames.Client.Photon;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
-
 /// <summary>
 /// Team of each character, kept in its owner's player properties under "team" plus the character
 /// ID. The team travels as its number; a key that was never set reads as NONE.
@@ -11,21 +8,11 @@ public static class TeamExtensions
 
 	public static void SetTeam(this PhotonPlayer player, int characterID, CharacterTeamType team)
 	{
-		player.SetCustomProperties(new Hashtable
-		{
-			{ teamKey + characterID.ToString(), (int) team }
-		});
+		ScoreExtensions.SetValue(player, teamKey + characterID.ToString(), (int) team);
 	}
 
 	public static CharacterTeamType GetTeam(this PhotonPlayer player, int characterID)
 	{
-		string key = teamKey + characterID.ToString();
-
-		if (player == null || player.CustomProperties == null || !player.CustomProperties.ContainsKey(key))
-		{
-			return CharacterTeamType.NONE;
-		}
-
-		return (CharacterTeamType) System.Convert.ToInt32(player.CustomProperties[key]);
+		return (CharacterTeamType) ScoreExtensions.GetValue(player, teamKey + characterID.ToString(), (int) CharacterTeamType.NONE);
 	}
 }

@@ -67,8 +67,8 @@ public class UIViewFixedHUD : Photon.PunBehaviour
 		this.gameIDText.text = string.Format(LanguageManager.Instance.GetTextValue("UI.Ingame.GameId"), RealtimeNetworkManager.Instance.CurrentRoomName);
 		this.smallGameIDText.text = RealtimeNetworkManager.Instance.CurrentRoomName;
 
-		// The team score panel is set once here. UpdateTeamScoreHUD can only hide it later, never
-		// show it.
+		// The team score panel is set here for the mode known at start; UpdateTeamScoreHUD shows or
+		// hides it again once the room's mode arrives.
 		if(RealtimeNetworkManager.Instance.GameplayMode == GameplayModeType.TEAM_DEATHMATCH)
 		{
 			this.teamScoreHUD.gameObject.SetActive(true);
@@ -255,6 +255,7 @@ public class UIViewFixedHUD : Photon.PunBehaviour
 		// Outside team deathmatch this only hides the panel and never reads scores.
 		if(RealtimeNetworkManager.Instance.GameplayMode == GameplayModeType.TEAM_DEATHMATCH)
 		{
+			this.teamScoreHUD.gameObject.SetActive(true);
 			this.myTeamScoreText.text = this.scoreBoardController.MyTeamScore.ToString();
 			this.enemyTeamScoreText.text = this.scoreBoardController.EnemyTeamScore.ToString();
 		}

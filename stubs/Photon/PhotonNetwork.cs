@@ -433,6 +433,13 @@ public static class PhotonNetwork
 		{
 			target.masterClient = player;
 		}
+
+		// The room's properties come with the join: every PunBehaviour hears them as changed.
+		Hashtable known = Merge(new Hashtable(), target.CustomProperties);
+		if (known.Count > 0)
+		{
+			SendToAll(b => b.OnPhotonCustomRoomPropertiesChanged(known));
+		}
 	}
 
 	// Leaves the current room locally: networked objects are destroyed, the room goes once nobody holds it.
