@@ -140,6 +140,7 @@ public class FightTests : GameHost
 		Arena.Place(c[2], 30, 34);
 		Arena.Place(c[3], 26, 34, 90);
 		Arena.Shoot(c[3]); // 20, long before the kill
+		Assert.Equal(80, Arena.Hp(c[2]));
 		EngineHost.RunFor(5f);
 		Arena.Place(c[1], 34, 34, -90);
 		Arena.Shoot(c[1]); // 20, just before it
@@ -162,6 +163,7 @@ public class FightTests : GameHost
 		Arena.Place(enemies[0], 30, 34);
 		Arena.Place(enemies[1], 26, 34, 90);
 		Arena.Shoot(enemies[1]); // hits its team mate
+		Assert.Equal(80, Arena.Hp(enemies[0]));
 		Arena.Give(me, "shotgun");
 		Arena.Shoot(me, 2);
 		Assert.Equal(State.DYING, enemies[0].CurrentState);
@@ -231,5 +233,38 @@ public class FightTests : GameHost
 		EngineHost.RunFor(1f);
 		Arena.Shoot(me);
 		Assert.Equal(40, Arena.Hp(bot));
+	}
+
+	// Job 20: the dead zone.
+	[Fact]
+	public void FallingBelowTheDeadZoneKills()
+	{
+		CharacterState me = MatchScene.Enter(this).GetComponent<CharacterState>();
+		me.transform.position = new Vector3(30, -10.5f, 30);
+		EngineHost.Frame();
+		Assert.Equal(State.DYING, me.CurrentState);
+		Assert.Equal(0, Arena.Hp(me));
+		string name = me.GetComponent<CharacterName>().NickName;
+		Assert.Equal(new[] { name + ">" + name }, KillFeed());
+		Assert.True(PropTests.FeedShowsMethod(1));
+	}
+
+	[Fact]
+	public void AFallInTheFightCountsOnceGivesTheLastAttackerAnAssistAndDownsAMech()
+	{
+		CharacterState[] c = Arena.Match(this, Mode.FIGHTING);
+		CharacterState me = c[0];
+		Arena.Place(me, 30, 34);
+		Arena.Place(c[1], 30, 30);
+		Arena.Shoot(c[1]);
+		Assert.Equal(90, Arena.Hp(me));
+		Arena.Give(me, "mech");
+		Assert.Equal(State.ON_MECH, me.CurrentState);
+		me.transform.position = new Vector3(30, -10.5f, 34);
+		EngineHost.RunFrames(3);
+		Assert.Equal(State.DYING, me.CurrentState);
+		Assert.Equal(0, PhotonNetwork.player.GetAdditionalHP(0));
+		Assert.Equal("0/1/0", Text(Find<UIViewFixedHUD>(), "kdaText"));
+		Assert.Equal(new[] { 1, 25 }, new[] { PhotonNetwork.player.GetAssistCount(1), PhotonNetwork.player.GetScore(1) });
 	}
 }
