@@ -372,10 +372,12 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			// OnDestroy may make new objects: those go too.
+			// OnDestroy may make new objects: those go too. Scene objects go before the prefab assets
+			// their OnDestroy may still spawn.
 			for (int pass = 0; pass < 5 && objects.Count > 0; pass++)
-				foreach (GameObject g in objects.ToArray())
-					if (!g.isDestroyed && g.tr.parentTransform == null) DestroyNow(g);
+				foreach (bool assets in new[] { false, true })
+					foreach (GameObject g in objects.ToArray())
+						if (!g.isDestroyed && g.tr.parentTransform == null && g.isAssetRoot == assets) DestroyNow(g);
 			foreach (GameObject g in objects) g.isDestroyed = true;
 			objects.Clear();
 			behaviours.Clear();

@@ -111,7 +111,7 @@ public class AfterMatchTests : GameHost
 		{
 			Find<OutgameController>().CheckReviews(); // once per match, on entering the lobby
 			EngineHost.RunFor(0.2f);
-			UIPopupAlert review = LobbyKit.Alert(Local("UI.Message.review_market"));
+			UIPopupAlert review = GameHost.Alert(Local("UI.Message.review_market"));
 			if (review != null)
 			{
 				asked.Add(play);

@@ -31,9 +31,28 @@ public class GameHost : IDisposable
 	public void EnterLobby()
 	{
 		SceneManager.LoadScene("Outgame");
+		LoginAgain();
+	}
+
+	/// <summary>The lobby loaded again by the game (after a match, a language change, a binding):
+	/// its login begins behind ReadyToLogin's tamper check, as the start does.</summary>
+	public static void LoginAgain()
+	{
 		EngineHost.RunFrames(3);
 		ServerNetworkManager.Instance.Login(Find<OutgameController>().RetrieveAuthKey, reason => { });
 		EngineHost.RunFor(2f);
+	}
+
+	/// <summary>The lobby's popup of type T under the Popup Canvas, open or closed.</summary>
+	public static T Popup<T>() where T : Component
+	{
+		return GameObject.Find("Popup Canvas").GetComponentsInChildren<T>(true).First();
+	}
+
+	/// <summary>The newest open alert showing this text (null when none).</summary>
+	public static UIPopupAlert Alert(string text)
+	{
+		return UnityEngine.Object.FindObjectsOfType<UIPopupAlert>().LastOrDefault(a => Text(a, "contentText") == text);
 	}
 
 	public static T Find<T>() where T : UnityEngine.Object

@@ -8,7 +8,7 @@ public class HeroAndBoxTests : LobbyHost
 {
 	static UIPopupInventory OpenInventory()
 	{
-		UIPopupInventory inventory = LobbyKit.Popup<UIPopupInventory>();
+		UIPopupInventory inventory = GameHost.Popup<UIPopupInventory>();
 		inventory.OpenWithValues(0);
 		EngineHost.RunFor(0.5f);
 		return inventory;

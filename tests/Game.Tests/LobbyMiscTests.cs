@@ -39,8 +39,8 @@ public class LobbyMiscTests : GameHost
 
 		UIPopupNews news = SceneKit.Get<UIPopupNews>(Find<OutgameController>(), "uiPopupNews");
 		Assert.True(news.gameObject.activeSelf);
-		Assert.NotNull(LobbyKit.Alert(Local("UI.Message.last_week_participation")));
-		Assert.NotNull(LobbyKit.Alert(SeasonAlert()));
+		Assert.NotNull(GameHost.Alert(Local("UI.Message.last_week_participation")));
+		Assert.NotNull(GameHost.Alert(SeasonAlert()));
 		news.OnLinkButton();
 		Assert.Equal(new[] { "https://news.example/2" }, EngineHost.OpenedURLs);
 	}
@@ -67,7 +67,7 @@ public class LobbyMiscTests : GameHost
 		EnterWithNickname();
 		Find<OutgameController>().StartIngame("Zed#9999", true); // a friend's room that does not exist
 		Assert.True(EngineHost.RunUntil(() => SceneChangeManager.Instance.NumberOfSceneChanges == 2 && SceneManager.GetActiveScene().name == "Outgame", 120));
-		LobbyKit.LoginAgain();
+		GameHost.LoginAgain();
 		Assert.Equal(new[] { "Game does not exist" }, Alerts());
 
 		EnterLobby();
@@ -82,7 +82,7 @@ public class LobbyMiscTests : GameHost
 		Assert.Empty(Object.FindObjectsOfType<UIPopup>());
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.RunFor(0.2f);
-		UIPopupAlert ask = LobbyKit.Alert(Local("UI.Message.quit_check"));
+		UIPopupAlert ask = GameHost.Alert(Local("UI.Message.quit_check"));
 		Assert.NotNull(ask);
 		ask.OnAcceptButton();
 		Assert.Equal(1, EngineHost.QuitCount);
@@ -92,7 +92,7 @@ public class LobbyMiscTests : GameHost
 	public void TheBackKeyClosesAnOpenPopupInstead()
 	{
 		EnterWithNickname();
-		UIPopupOption option = LobbyKit.Popup<UIPopupOption>();
+		UIPopupOption option = GameHost.Popup<UIPopupOption>();
 		option.Open();
 		EngineHost.RunFor(0.2f);
 		EngineHost.PressKey(KeyCode.Escape);
@@ -105,7 +105,7 @@ public class LobbyMiscTests : GameHost
 	// Job 12
 	static void BindFromTheOptions()
 	{
-		UIPopupOption option = LobbyKit.Popup<UIPopupOption>();
+		UIPopupOption option = GameHost.Popup<UIPopupOption>();
 		option.Open();
 		option.BindAccount();
 	}
@@ -131,7 +131,7 @@ public class LobbyMiscTests : GameHost
 		EnterLobby();
 		BindFromTheOptions();
 		EngineHost.Frame();
-		Assert.NotNull(LobbyKit.Alert("Binding Failed! You are not logged in."));
+		Assert.NotNull(GameHost.Alert("Binding Failed! You are not logged in."));
 		Assert.False(UIManager.Instance.IsCanvasShowing("Loading Canvas"));
 		Assert.Equal(0, SceneChangeManager.Instance.NumberOfSceneChanges);
 	}
@@ -144,7 +144,7 @@ public class LobbyMiscTests : GameHost
 		Server.Players[Uuid].Coins = 1099;
 		Find<OutgameController>().ReceiveFreeCoin();
 		EngineHost.RunFor(0.2f);
-		LobbyKit.Alert(string.Format(Local("UI.Message.thank_you_with_rewards"), 99)).OnAcceptButton();
+		GameHost.Alert(string.Format(Local("UI.Message.thank_you_with_rewards"), 99)).OnAcceptButton();
 		EngineHost.RunFor(0.5f);
 		Assert.Equal("1,099", Text(Find<UIViewOutgameMain>(), "coinText"));
 	}
@@ -156,7 +156,7 @@ public class LobbyMiscTests : GameHost
 		Server.Players[Uuid].Coins = 1001;
 		Find<OutgameController>().ReceiveDoubleReward();
 		EngineHost.RunFor(0.5f);
-		Assert.NotNull(LobbyKit.Alert(string.Format(Local("UI.Message.thank_you_with_rewards"), 1)));
+		Assert.NotNull(GameHost.Alert(string.Format(Local("UI.Message.thank_you_with_rewards"), 1)));
 		Assert.Equal("1,001", Text(Find<UIViewOutgameMain>(), "coinText"));
 		Assert.False(UIManager.Instance.IsCanvasShowing("Loading Canvas"));
 	}

@@ -126,7 +126,7 @@ public class LoginTests : LobbyHost
 		Assert.Matches("^" + name + "#[0-9]{4}$", Me.Nickname);
 		Assert.Equal(name, Text(Find<UIViewOutgameMain>(), "nickNameText"));
 		Assert.False(popup.gameObject.activeSelf);
-		UIPopupOption option = LobbyKit.Popup<UIPopupOption>();
+		UIPopupOption option = GameHost.Popup<UIPopupOption>();
 		option.Open();
 		Assert.Equal(name, Text(option, "nickName"));
 	}

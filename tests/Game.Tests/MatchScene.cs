@@ -48,9 +48,7 @@ public static class MatchScene
 	public static bool BackToLobby(int maxFrames = 900)
 	{
 		if (!EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "Outgame", maxFrames)) return false;
-		EngineHost.RunFrames(3);
-		ServerNetworkManager.Instance.Login(GameHost.Find<OutgameController>().RetrieveAuthKey, reason => { });
-		EngineHost.RunFor(2f);
+		GameHost.LoginAgain();
 		return true;
 	}
 

@@ -14,7 +14,7 @@ public class OptionsTests : GameHost
 {
 	static UIPopupOption OpenOptions()
 	{
-		UIPopupOption popup = LobbyKit.Popup<UIPopupOption>();
+		UIPopupOption popup = GameHost.Popup<UIPopupOption>();
 		popup.Open();
 		EngineHost.RunFor(0.2f);
 		return popup;
@@ -102,8 +102,8 @@ public class OptionsTests : GameHost
 
 		dropdown.value = 2;
 		popup.OnLangguageDropDown(2);
-		LobbyKit.Alert(Local("UI.Message.language_change")).OnAcceptButton();
-		LobbyKit.LoginAgain();
+		GameHost.Alert(Local("UI.Message.language_change")).OnAcceptButton();
+		GameHost.LoginAgain();
 
 		Assert.Equal(OptionManager.LanguageModeType.zh_cht, OptionManager.Instance.Language);
 		UIViewOutgameMain main = Find<UIViewOutgameMain>();
@@ -120,7 +120,7 @@ public class OptionsTests : GameHost
 		Dropdown dropdown = SceneKit.Get<Dropdown>(popup, "langugateDropDown");
 		dropdown.value = 1;
 		popup.OnLangguageDropDown(1);
-		LobbyKit.Alert(Local("UI.Message.language_change")).OnCancelButton();
+		GameHost.Alert(Local("UI.Message.language_change")).OnCancelButton();
 
 		Assert.Equal(0, dropdown.value);
 		Assert.Equal(OptionManager.LanguageModeType.en, OptionManager.Instance.Language);

@@ -9,7 +9,7 @@ public class ShopTests : LobbyHost
 {
 	static UIPopupShop OpenShop(int tab)
 	{
-		UIPopupShop shop = LobbyKit.Popup<UIPopupShop>();
+		UIPopupShop shop = GameHost.Popup<UIPopupShop>();
 		shop.OpenWithValues(tab);
 		EngineHost.RunFor(0.5f);
 		return shop;
@@ -103,7 +103,7 @@ public class ShopTests : LobbyHost
 	{
 		EnterLobby();
 		Me.Coins = 1500; // what the coupon gave on the server
-		UIPopupCoupon coupon = LobbyKit.Popup<UIPopupCoupon>();
+		UIPopupCoupon coupon = GameHost.Popup<UIPopupCoupon>();
 		coupon.Open();
 		EngineHost.RunFor(0.5f);
 		InputField field = SceneKit.Get<InputField>(coupon, "textField");
@@ -122,7 +122,7 @@ public class ShopTests : LobbyHost
 	{
 		EnterLobby();
 		Me.Coins = 1500;
-		UIPopupCoupon coupon = LobbyKit.Popup<UIPopupCoupon>();
+		UIPopupCoupon coupon = GameHost.Popup<UIPopupCoupon>();
 		coupon.Open();
 		EngineHost.RunFor(0.5f);
 		SceneKit.Get<InputField>(coupon, "textField").text = "SHORT";

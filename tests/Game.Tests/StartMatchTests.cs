@@ -28,7 +28,7 @@ public class StartMatchTests : GameHost
 		Assert.Equal(Local("UI.Start.Ranked"), Text(start, "rankDescText"));
 		Assert.Equal(Local("UI.Start.Friends"), Text(start, "friendDescText"));
 
-		UIPopupModeSelect mode = LobbyKit.Popup<UIPopupModeSelect>();
+		UIPopupModeSelect mode = GameHost.Popup<UIPopupModeSelect>();
 		mode.OpenWithValues(false);
 		Assert.Equal(Local("UI.Mode.Team"), Text(mode, "teamDeathmatchText"));
 		Assert.Equal(Local("UI.Mode.F4A"), Text(mode, "f4aDeathmatchText"));
@@ -51,7 +51,7 @@ public class StartMatchTests : GameHost
 		EnterLobby();
 		ServerNetworkManager.Instance.SetPlayerName("Ann", () => { }, () => { });
 		EngineHost.RunFor(0.5f);
-		UIPopupModeSelect mode = LobbyKit.Popup<UIPopupModeSelect>();
+		UIPopupModeSelect mode = GameHost.Popup<UIPopupModeSelect>();
 		mode.OpenWithValues(isPrivate);
 		if (team) mode.OnTeamDeathmatchButton(); else mode.OnF4ADeathmatchButton();
 		EngineHost.Frame();
@@ -67,7 +67,7 @@ public class StartMatchTests : GameHost
 	public void FriendJoinJoinsTheNamedRoomAndRemembersTheCode()
 	{
 		EnterLobby();
-		UIPopupFriendJoin join = LobbyKit.Popup<UIPopupFriendJoin>();
+		UIPopupFriendJoin join = GameHost.Popup<UIPopupFriendJoin>();
 		join.Open();
 		Assert.Equal("", SceneKit.Get<InputField>(join, "nicknameField").text);
 		Assert.Equal("0000", SceneKit.Get<InputField>(join, "numberField").text);
@@ -82,7 +82,7 @@ public class StartMatchTests : GameHost
 		Assert.Equal(new[] { "JoinToRoom" }, CombatStatistics());
 
 		EnterLobby();
-		join = LobbyKit.Popup<UIPopupFriendJoin>();
+		join = GameHost.Popup<UIPopupFriendJoin>();
 		join.Open();
 		Assert.Equal("Ann", SceneKit.Get<InputField>(join, "nicknameField").text);
 		Assert.Equal("1234", SceneKit.Get<InputField>(join, "numberField").text);
@@ -95,14 +95,14 @@ public class StartMatchTests : GameHost
 	public void AnInvalidFriendCodeAlertsAndStays(string nickname, string number)
 	{
 		EnterLobby();
-		UIPopupFriendJoin join = LobbyKit.Popup<UIPopupFriendJoin>();
+		UIPopupFriendJoin join = GameHost.Popup<UIPopupFriendJoin>();
 		join.Open();
 		SceneKit.Get<InputField>(join, "nicknameField").text = nickname;
 		SceneKit.Get<InputField>(join, "numberField").text = number;
 		join.OnJoinButton();
 		EngineHost.RunFor(1f);
 
-		Assert.NotNull(LobbyKit.Alert(Local("UI.Join.Invalid")));
+		Assert.NotNull(GameHost.Alert(Local("UI.Join.Invalid")));
 		Assert.Equal("Outgame", SceneManager.GetActiveScene().name);
 		Assert.False(PlayerPrefs.HasKey("friend_battle_previous_nickname"));
 		Assert.Empty(CombatStatistics());
