@@ -653,6 +653,7 @@ public class ServerNetworkManager : MonoBehaviour
 
                  AvatarModel _avatar = JsonMapper.ToObject<AvatarModel>(result["avatar"].ToJson());
                  heroToUse = Instance.HeroList.Find(s => s.heroID == _avatar.name);
+                 if (!isPossessed) heroToUse.isNew = true;
 
                  GetInventory(
                      () =>

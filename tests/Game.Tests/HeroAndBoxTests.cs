@@ -24,9 +24,9 @@ public class HeroAndBoxTests : LobbyHost
 		return Cards(inventory).Single(c => Text(c, "heroNameText") == Local("Hero." + heroId));
 	}
 
-	static bool Shows(ListItemHero card, string button)
+	static bool Shows(object owner, string field)
 	{
-		return SceneKit.Get<RectTransform>(card, button).gameObject.activeSelf;
+		return SceneKit.Get<Transform>(owner, field).gameObject.activeSelf;
 	}
 
 	[Fact]
@@ -91,6 +91,12 @@ public class HeroAndBoxTests : LobbyHost
 		Assert.Equal(Local("Hero.hero_003_gunner"), Text(SceneKit.Get<ListItemHero>(opened, "heroItem"), "heroNameText"));
 		Assert.Equal("0", Text(Find<UIViewOutgameMain>(), "boxText"));
 		Assert.True(Shows(Card(inventory, "hero_003_gunner"), "selectButton"));
+		Assert.True(Shows(Find<UIViewOutgameMain>(), "alertForInventory"));
+		Assert.True(Shows(inventory, "alertForHeroTab"));
+
+		Card(inventory, "hero_003_gunner").OnSelectButton();
+		EngineHost.RunFor(1f);
+		Assert.False(Shows(inventory, "alertForHeroTab"));
 
 		me.Boxes = 1; // a box only the server knows of: the lobby, with none, must not ask for it
 		inventory.OnBoxOpenButton();
