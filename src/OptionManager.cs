@@ -123,7 +123,7 @@ public class OptionManager : MonoBehaviour
 
     /// <summary>
     /// Read once from the Resources text asset "UnityCloudBuildManifest.json"; null when the build
-    /// has none or it cannot be read.
+    /// has none.
     /// </summary>
     public UnityCloudBuildManifestData ManifestData
     {
@@ -136,19 +136,12 @@ public class OptionManager : MonoBehaviour
                 TextAsset manifest = Resources.Load<TextAsset>("UnityCloudBuildManifest.json");
                 if (manifest != null)
                 {
-                    try
+                    // The number may be written as text or as a number.
+                    JsonData json = JsonMapper.ToObject(manifest.text);
+                    if (json.ContainsKey("buildNumber"))
                     {
-                        // The number may be written as text or as a number.
-                        JsonData json = JsonMapper.ToObject(manifest.text);
-                        if (json.ContainsKey("buildNumber"))
-                        {
-                            this.manifestData = new UnityCloudBuildManifestData();
-                            this.manifestData.buildNumber = json["buildNumber"].ToString();
-                        }
-                    }
-                    catch (Exception e)
-                    {
-                        Debug.LogWarning("OptionManager: the build manifest cannot be read: " + e.Message);
+                        this.manifestData = new UnityCloudBuildManifestData();
+                        this.manifestData.buildNumber = json["buildNumber"].ToString();
                     }
                 }
             }

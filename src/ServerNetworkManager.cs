@@ -247,7 +247,7 @@ public class ServerNetworkManager : MonoBehaviour
                  {
                      MaxLevel = Int32.MaxValue;
                  }
-                showFPS = cfg.Contains("show_fps") && int.Parse(cfg["show_fps"].ToString()) == 1;
+                this.showFPS = cfg.Contains("show_fps") && int.Parse(cfg["show_fps"].ToString()) == 1;
 
                 // min version
                 bool isMinimumVersionOK = true;

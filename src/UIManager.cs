@@ -50,11 +50,6 @@ public class UIManager : MonoBehaviour
 
     private const string popupCanvasName = "Popup Canvas";
 
-    /// <summary>
-    /// Alerts this manager made; closed ones are destroyed when the next alert opens.
-    /// </summary>
-    private List<UIPopupAlert> alerts = new List<UIPopupAlert>();
-
     #region Canvas
 
     public void ShowCanvas(string canvasName)
@@ -83,23 +78,7 @@ public class UIManager : MonoBehaviour
 
     private GameObject FindCanvas(string canvasName)
     {
-        GameObject canvas = this.canvases.Find(n => n != null && n.name == canvasName);
-        if (canvas == null)
-        {
-            // A canvas missing from the list is looked for among the active objects once, and
-            // remembered, so hiding it later does not lose it.
-            canvas = GameObject.Find(canvasName);
-            if (canvas != null)
-            {
-                this.canvases.Add(canvas);
-            }
-            else
-            {
-                Debug.LogWarning("UIManager: no canvas named " + canvasName);
-            }
-        }
-
-        return canvas;
+        return this.canvases.Find(n => n != null && n.name == canvasName);
     }
 
     #endregion
@@ -133,17 +112,12 @@ public class UIManager : MonoBehaviour
     /// </summary>
     public void ShowAlertWithoutCancel(string text, Action onAccept, Action onCancel, bool hideCovers)
     {
-        OpenAlert(this.alertWithoutCancelPrefab != null ? this.alertWithoutCancelPrefab : this.alertPrefab, text, onAccept, onCancel, hideCovers);
+        OpenAlert(this.alertWithoutCancelPrefab, text, onAccept, onCancel, hideCovers);
     }
 
     private void OpenAlert(UIPopupAlert prefab, string text, Action onAccept, Action onCancel, bool hideCovers)
     {
         GameObject popupCanvas = FindCanvas(popupCanvasName);
-        if (prefab == null || popupCanvas == null)
-        {
-            Debug.LogError("UIManager: cannot open the alert: " + text);
-            return;
-        }
 
         if (hideCovers)
         {
@@ -151,20 +125,11 @@ public class UIManager : MonoBehaviour
             HideCanvas("Fade Canvas");
         }
 
-        // Alerts closed since the last one are not needed any more.
-        this.alerts.RemoveAll(n => n == null);
-        foreach (UIPopupAlert closed in this.alerts.FindAll(n => !n.gameObject.activeSelf))
-        {
-            this.alerts.Remove(closed);
-            Destroy(closed.gameObject);
-        }
-
         // Popups find the Popup Canvas by name, which sees it only while it is active.
         popupCanvas.SetActive(true);
 
         UIPopupAlert alert = Instantiate(prefab);
         alert.transform.SetParent(popupCanvas.transform, false);
-        this.alerts.Add(alert);
 
         alert.OpenWithValues(text, onAccept, onCancel);
     }

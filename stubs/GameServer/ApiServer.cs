@@ -9,7 +9,6 @@ using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace GameServer
@@ -161,7 +160,7 @@ namespace GameServer
                 {
                     lock (gate)
                     {
-                        answer = Route(request.HttpMethod, path, body, request.ContentType);
+                        answer = Route(request.HttpMethod, path, body);
                         if (DataFile != null)
                         {
                             File.WriteAllText(DataFile, JsonSerializer.Serialize(Players.Values, new JsonSerializerOptions { IncludeFields = true }));
@@ -193,7 +192,7 @@ namespace GameServer
 
         #region Routes
 
-        private JsonObject Route(string method, string[] path, string body, string contentType)
+        private JsonObject Route(string method, string[] path, string body)
         {
             string joined = string.Join("/", path);
             if (method == "GET" && joined == "static/system_settings.json")
@@ -202,7 +201,7 @@ namespace GameServer
             }
             if (method == "POST" && joined == "statistics")
             {
-                Statistics.Add(ParseForm(body, contentType));
+                Statistics.Add(ParseForm(body));
                 return Ok();
             }
             if (path.Length < 2 || path[0] != "v1" || path[1] != "player")
@@ -262,7 +261,6 @@ namespace GameServer
             {
                 config["news_version"] = News.Version;
                 config["news_link"] = News.Url;
-                config["news_text"] = News.Text;
             }
             JsonArray avatars = new JsonArray();
             foreach (HeroEntry hero in Heroes)
@@ -541,28 +539,10 @@ namespace GameServer
             return int.TryParse(Text(json, key), out value) ? value : 0;
         }
 
-        /// <summary>The fields of a urlencoded or multipart form.</summary>
-        private static Dictionary<string, string> ParseForm(string body, string contentType)
+        /// <summary>The fields of a urlencoded form.</summary>
+        private static Dictionary<string, string> ParseForm(string body)
         {
             Dictionary<string, string> fields = new Dictionary<string, string>();
-            contentType = contentType ?? string.Empty;
-            int boundaryAt = contentType.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
-            if (contentType.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase) && boundaryAt >= 0)
-            {
-                string boundary = "--" + contentType.Substring(boundaryAt + 9).Trim('"', ' ');
-                foreach (string part in body.Split(boundary))
-                {
-                    int split = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-                    Match name = split < 0 ? Match.Empty : Regex.Match(part.Substring(0, split), "name=\"?([^\";\r\n]*)");
-                    if (!name.Success)
-                    {
-                        continue;
-                    }
-                    string value = part.Substring(split + 4);
-                    fields[name.Groups[1].Value] = value.EndsWith("\r\n") ? value.Substring(0, value.Length - 2) : value;
-                }
-                return fields;
-            }
             foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] kv = pair.Split('=', 2);

@@ -32,7 +32,6 @@ namespace GameServer
 
     public class NewsItem
     {
-        public string Text;
         public string Url;
         public int Version;
     }

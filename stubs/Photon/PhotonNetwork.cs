@@ -3,7 +3,6 @@
 // the callbacks on a later frame (pumped by PhotonHandler); property changes and RPCs act at once.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using ExitGames.Client.Photon;
 using Photon;
 using UnityEngine;
@@ -314,19 +313,11 @@ public static class PhotonNetwork
 				if (behaviour is PunBehaviour)
 				{
 					((PunBehaviour)behaviour).OnPhotonInstantiate(info);
-					continue;
-				}
-
-				MethodInfo method = behaviour.GetType().GetMethod("OnPhotonInstantiate", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new Type[] { typeof(PhotonMessageInfo) }, null);
-
-				if (method != null)
-				{
-					method.Invoke(behaviour, new object[] { info });
 				}
 			}
 			catch (Exception e)
 			{
-				Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+				Debug.LogException(e);
 			}
 		}
 
@@ -392,34 +383,13 @@ public static class PhotonNetwork
 				return false;
 			}
 
-			if (!SameValue(candidate.CustomProperties[key], pair.Value))
+			if (!Equals(candidate.CustomProperties[key], pair.Value))
 			{
 				return false;
 			}
 		}
 
 		return true;
-	}
-
-	// The wire carries numbers, not their C# types: 2, (byte)2 and an enum of value 2 are the same value.
-	static bool SameValue(object a, object b)
-	{
-		if (Equals(a, b))
-		{
-			return true;
-		}
-
-		if (IsWholeNumber(a) && IsWholeNumber(b))
-		{
-			return Convert.ToInt64(a) == Convert.ToInt64(b);
-		}
-
-		return false;
-	}
-
-	static bool IsWholeNumber(object value)
-	{
-		return value is Enum || value is byte || value is sbyte || value is short || value is ushort || value is int || value is uint || value is long;
 	}
 
 	static void Enter(Room target)

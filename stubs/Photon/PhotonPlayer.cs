@@ -40,9 +40,4 @@ public class PhotonPlayer
 			PhotonNetwork.SendToAll(b => b.OnPhotonPlayerPropertiesChanged(new object[] { this, changed }));
 		}
 	}
-
-	public override string ToString()
-	{
-		return string.Format("#{0:00} '{1}'", ID, NickName);
-	}
 }

@@ -33,12 +33,7 @@ public class PhotonStream
 /// <summary>Why a connection broke (PunBehaviour.OnConnectionFail).</summary>
 public enum DisconnectCause
 {
-	ExceptionOnConnect,
-	Exception,
-	DisconnectByServerTimeout,
-	DisconnectByClientTimeout,
-	DisconnectByServerLogic,
-	InternalReceiveException
+	DisconnectByServerTimeout
 }
 
 /// <summary>Where the client connects to (plain values; this in-process client never leaves the process).</summary>

@@ -56,11 +56,6 @@ public class Room
 	}
 
 	internal bool IsFull { get { return maxPlayers > 0 && players.Count >= maxPlayers; } }
-
-	public override string ToString()
-	{
-		return string.Format("Room '{0}' {1}/{2} players{3}", Name, players.Count, maxPlayers, IsOpen ? "" : ", closed");
-	}
 }
 
 public class RoomOptions

@@ -15,13 +15,10 @@ namespace UnityEngine
 
 	public enum SystemLanguage
 	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-		Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-		Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+		Chinese = 6, English = 10, French = 14, ChineseSimplified = 40, ChineseTraditional = 41
 	}
 
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
@@ -147,7 +144,7 @@ namespace UnityEngine
 		static bool Mobile { get { return EngineHost.Platform == RuntimePlatform.Android || EngineHost.Platform == RuntimePlatform.IPhonePlayer; } }
 	}
 
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 
 	// Nothing is pressed unless the host pressed it for the next frame.
 	public static class Input
@@ -176,12 +173,6 @@ namespace UnityEngine
 			return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
 		}
 
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			object v;
-			return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-		}
-
 		public static string GetString(string key, string defaultValue = "")
 		{
 			object v;
@@ -189,7 +180,6 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static void DeleteAll() { values.Clear(); Save(); }
 
@@ -199,11 +189,10 @@ namespace UnityEngine
 			var doc = new Dictionary<string, Dictionary<string, object>>
 			{
 				{ "int", new Dictionary<string, object>() },
-				{ "float", new Dictionary<string, object>() },
 				{ "string", new Dictionary<string, object>() }
 			};
 			foreach (KeyValuePair<string, object> p in values)
-				doc[p.Value is int ? "int" : p.Value is float ? "float" : "string"][p.Key] = p.Value;
+				doc[p.Value is int ? "int" : "string"][p.Key] = p.Value;
 			string dir = Path.GetDirectoryName(Path.GetFullPath(file));
 			Directory.CreateDirectory(dir);
 			File.WriteAllText(file, JsonSerializer.Serialize(doc));
@@ -225,7 +214,6 @@ namespace UnityEngine
 					foreach (JsonProperty p in section.Value.EnumerateObject())
 					{
 						if (section.Name == "int") values[p.Name] = p.Value.GetInt32();
-						else if (section.Name == "float") values[p.Name] = p.Value.GetSingle();
 						else values[p.Name] = p.Value.GetString();
 					}
 		}
@@ -281,12 +269,8 @@ namespace UnityEngine
 	{
 		[SerializeField] byte[] data;
 
-		public TextAsset() : this(new byte[0]) { }
-		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
 		internal TextAsset(byte[] data) { this.data = data; }
 
-		public byte[] bytes { get { return data; } }
 		public string text { get { return Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); } }
-		public override string ToString() { return text; }
 	}
 }

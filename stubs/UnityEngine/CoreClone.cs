@@ -20,13 +20,6 @@ namespace UnityEngine
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject;
 			if (ReferenceEquals(source, null) && original is Component) source = ((Component)original).gameObject;
-			if (ReferenceEquals(source, null))
-			{
-				Object asset = (Object)Activator.CreateInstance(original.GetType(), true);
-				CopyFields(original, asset, new Dictionary<object, object>(ReferenceEqualityComparer.Instance), 0);
-				asset.name = original.name + "(Clone)";
-				return asset;
-			}
 
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			List<GameObject> sources = new List<GameObject>(World.Subtree(source));

@@ -29,7 +29,6 @@ namespace UnityEngine
 			World.objects.Add(this);
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return tr; } }
 
 		public bool activeSelf { get { return selfActive; } }
@@ -167,7 +166,6 @@ namespace UnityEngine
 		}
 
 		// ---- Messages ----
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 

@@ -26,8 +26,6 @@ namespace UnityEngine
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.isDestroyed; }
 
-		public static implicit operator bool(Object o) { return !IsNull(o); }
-
 		public static bool operator ==(Object a, Object b)
 		{
 			bool an = IsNull(a), bn = IsNull(b);
@@ -38,8 +36,6 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
 		// ---- Instantiate ----
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, position, rotation); }
 
@@ -66,8 +62,6 @@ namespace UnityEngine
 		}
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-
-		public static Object[] FindObjectsOfType(Type type) { return World.FindAll(type).ToArray(); }
 
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{

@@ -1,11 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine): Transform (position, rotation, scale and the parent/child
 // hierarchy) and RectTransform (the UI layout values kept as plain state).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
@@ -34,8 +33,6 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 
 		public Transform GetChild(int index) { return children[index]; }
-
-		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 

@@ -243,10 +243,6 @@ namespace UnityEngine.Networking
         /// <summary>The request failed to reach the server or to get its answer.</summary>
         public bool isError { get { Finish(); return networkFailure; } }
 
-        public bool isNetworkError { get { Finish(); return networkFailure; } }
-
-        public bool isHttpError { get { Finish(); return code >= 400; } }
-
         public string error { get { Finish(); return failure; } }
 
         public long responseCode { get { Finish(); return code; } }

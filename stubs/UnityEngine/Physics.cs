@@ -105,7 +105,7 @@ namespace UnityEngine
 	[Flags]
 	public enum RigidbodyConstraints
 	{
-		None = 0, FreezeRotationX = 16, FreezeRotationZ = 64
+		FreezeRotationX = 16, FreezeRotationZ = 64
 	}
 
 	public class Rigidbody : Component

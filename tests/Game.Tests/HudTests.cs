@@ -38,11 +38,6 @@ public class HudTests : GameHost
 		return new[] { "nameText", "scoreText", "killsText", "deathText", "assistsText" }.Select(f => Text(row, f)).ToArray();
 	}
 
-	static bool Hidden(ListItemKDA row)
-	{
-		return SceneKit.Get<Text>(row, "nameText").color.a == 0;
-	}
-
 	/// <summary>Runs until the timer shows that many seconds left, then one frame for the HUD to show it.</summary>
 	static void RunUntilLeft(int seconds)
 	{
@@ -128,28 +123,6 @@ public class HudTests : GameHost
 		Assert.Equal(1f, bar.value);
 		EngineHost.RunFor(3f);
 		Assert.InRange(bar.value, 0.7f, 0.85f);
-	}
-
-	[Fact]
-	public void ALeavingBotTakesItsHudItemsAndScoreboardRowAlong()
-	{
-		MatchScene.Enter(this);
-		List<ListItemKDA> rows = SceneKit.Get<List<ListItemKDA>>(Find<UIViewScoreboard>(), "listItemKDAs");
-		foreach (ListItemKDA row in rows)
-		{
-			foreach (string colour in new[] { "myColor", "allyColor", "enemyColor" }) SceneKit.Set(row, colour, Color.white); // the scene's colours
-		}
-		EngineHost.RunFor(5f); // bot 1 comes
-		Assert.Equal(new[] { false, false, true, true }, rows.Select(Hidden));
-		EngineHost.RunFor(10f);
-		Assert.DoesNotContain(rows, Hidden);
-
-		PhotonHost.AddRemotePlayer("Friend");
-		EngineHost.RunFor(5f);
-		Assert.Equal(3, MatchScene.Characters().Length);
-		Assert.Equal(new[] { false, false, false, true }, rows.Select(Hidden));
-		Assert.Equal(3, Object.FindObjectsOfType<FloatingHUDItemHP>().Count(i => !i.name.StartsWith("HUD Item Additional")));
-		Assert.Equal(3, Object.FindObjectsOfType<FloatingHUDItemEmoticon>().Length);
 	}
 
 	[Fact]

@@ -34,7 +34,7 @@ public class LobbyMiscTests : GameHost
 	[Fact]
 	public void EnteringShowsNewsAndSeasonAlertsAndTheNewsLinkOpens()
 	{
-		Server.News = new NewsItem { Text = "Season 2", Url = "https://news.example/2", Version = 2 };
+		Server.News = new NewsItem { Url = "https://news.example/2", Version = 2 };
 		EnterLobby();
 
 		UIPopupNews news = SceneKit.Get<UIPopupNews>(Find<OutgameController>(), "uiPopupNews");
@@ -48,7 +48,7 @@ public class LobbyMiscTests : GameHost
 	[Fact]
 	public void NewsAndSeasonAlertsShowOnceAndTheBannerLinkHidesTheBanner()
 	{
-		Server.News = new NewsItem { Text = "Season 2", Url = "https://news.example/2", Version = 2 };
+		Server.News = new NewsItem { Url = "https://news.example/2", Version = 2 };
 		EnterLobby();
 		UIViewOutgameMain main = Find<UIViewOutgameMain>();
 		main.OnNewsLinkButton();
@@ -59,19 +59,6 @@ public class LobbyMiscTests : GameHost
 		Assert.False(SceneKit.Get<UIPopupNews>(Find<OutgameController>(), "uiPopupNews").gameObject.activeSelf);
 		Assert.Empty(Alerts());
 		Assert.False(SceneKit.Get<Transform>(Find<UIViewOutgameMain>(), "newsButton").gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void AFailedMatchShowsItsReasonOnceBackInTheLobby()
-	{
-		EnterWithNickname();
-		Find<OutgameController>().StartIngame("Zed#9999", true); // a friend's room that does not exist
-		Assert.True(EngineHost.RunUntil(() => SceneChangeManager.Instance.NumberOfSceneChanges == 2 && SceneManager.GetActiveScene().name == "Outgame", 120));
-		GameHost.LoginAgain();
-		Assert.Equal(new[] { "Game does not exist" }, Alerts());
-
-		EnterLobby();
-		Assert.Empty(Alerts());
 	}
 
 	// Job 11

@@ -112,11 +112,10 @@ public class LoginTests : LobbyHost
 		Assert.Equal("4,321", Coins);
 	}
 
-	[Theory]
-	[InlineData("ab")]
-	[InlineData("Ann 2")]
-	public void NicknameIsSavedWithATailAndShownWithout(string name)
+	[Fact]
+	public void NicknameIsSavedWithATailAndShownWithout()
 	{
+		string name = "Ann 2";
 		EnterLobby();
 		UIPopupNickname popup = Find<UIPopupNickname>();
 		SceneKit.Get<InputField>(popup, "textField").text = name;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Mode = TimeController.TimerModeType;
 
@@ -11,6 +12,11 @@ public class MatchFlowTests : GameHost
 	public MatchFlowTests()
 	{
 		MatchScene.Register();
+	}
+
+	static bool Hidden(ListItemKDA row)
+	{
+		return SceneKit.Get<Text>(row, "nameText").color.a == 0;
 	}
 
 	static string Skin(GameObject character)
@@ -110,6 +116,8 @@ public class MatchFlowTests : GameHost
 		Assert.Equal(GameplayModeType.TEAM_DEATHMATCH, RealtimeNetworkManager.Instance.GameplayMode);
 		Assert.Equal("Map_03", MatchScene.LoadedMap);
 		Assert.Equal(string.Format(Local("UI.Ingame.GameId"), "Friend#1234"), Text(Find<UIViewFixedHUD>(), "gameIDText"));
+		EngineHost.RunFrames(2);
+		Assert.True(SceneKit.Get<RectTransform>(Find<UIViewFixedHUD>(), "teamScoreHUD").gameObject.activeSelf); // the room decided the mode
 	}
 
 	[Fact]
@@ -137,13 +145,24 @@ public class MatchFlowTests : GameHost
 	public void BotsMakeWayForPlayersAndComeBackWhenTheyLeave()
 	{
 		MatchScene.Enter(this);
-		EngineHost.RunFor(15f);
+		List<ListItemKDA> rows = SceneKit.Get<List<ListItemKDA>>(Find<UIViewScoreboard>(), "listItemKDAs");
+		foreach (ListItemKDA row in rows)
+		{
+			foreach (string colour in new[] { "myColor", "allyColor", "enemyColor" }) SceneKit.Set(row, colour, Color.white); // the scene's colours
+		}
+		EngineHost.RunFor(5f); // bot 1 comes
+		Assert.Equal(new[] { false, false, true, true }, rows.Select(Hidden));
+		EngineHost.RunFor(10f);
 		Assert.Equal(4, MatchScene.Characters().Length);
+		Assert.DoesNotContain(rows, Hidden);
 
 		PhotonPlayer friend = PhotonHost.AddRemotePlayer("Friend");
 		EngineHost.RunFor(5f);
 		Assert.Equal(3, MatchScene.Characters().Length);
 		Assert.Contains(Object.FindObjectsOfType<ListItemNormalFeed>().Select(f => Text(f, "normalText")), t => t.StartsWith("Bot") && t.EndsWith("left the match."));
+		Assert.Equal(new[] { false, false, false, true }, rows.Select(Hidden));
+		Assert.Equal(3, Object.FindObjectsOfType<FloatingHUDItemHP>().Count(i => !i.name.StartsWith("HUD Item Additional")));
+		Assert.Equal(3, Object.FindObjectsOfType<FloatingHUDItemEmoticon>().Length);
 
 		PhotonHost.RemoveRemotePlayer(friend);
 		EngineHost.RunFor(5f);

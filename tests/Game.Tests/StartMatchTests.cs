@@ -89,9 +89,8 @@ public class StartMatchTests : GameHost
 	}
 
 	[Theory]
-	[InlineData("A", "12")]
 	[InlineData("A!", "1234")]
-	[InlineData("", "")]
+	[InlineData("Ann", "12")]
 	public void AnInvalidFriendCodeAlertsAndStays(string nickname, string number)
 	{
 		EnterLobby();

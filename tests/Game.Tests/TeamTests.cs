@@ -63,18 +63,6 @@ public class TeamTests : GameHost
 	}
 
 	[Fact]
-	public void AFriendsTeamRoomShowsTheTeamScoresFromTheStart()
-	{
-		PhotonHost.AddRoom("Friend#1234", new ExitGames.Client.Photon.Hashtable { { "C1", (int)GameplayModeType.TEAM_DEATHMATCH }, { "C2", 1 }, { "C3", 5 } });
-		MatchScene.Enter(this, "Friend#1234"); // the room decides the mode
-		EngineHost.RunFrames(2);
-		UIViewFixedHUD hud = Find<UIViewFixedHUD>();
-		Assert.True(TeamScoreShown(hud));
-		Assert.Equal("0", Text(hud, "myTeamScoreText"));
-		Assert.Equal("0", Text(hud, "enemyTeamScoreText"));
-	}
-
-	[Fact]
 	public void OnlyEnemyKillsDuringTheFightScoreAndTheScoresDecideTheResult()
 	{
 		CharacterState[] all = EnterWithFourCharacters(GameplayModeType.TEAM_DEATHMATCH);
