@@ -46,7 +46,7 @@ public class AfterMatchTests : GameHost
 		Assert.Equal(0.6f, SceneKit.Get<Slider>(result, "expSlider").value, 3);
 		Assert.Equal(string.Format(Local("UI.Result.XpLeft"), 40), Text(result, "leftEXPText"));
 		Assert.Equal("60xp", Text(result, "rewardXPText"));
-		Assert.False(SceneKit.Get<UIPopupLevelup>(result, "levelupPopup").gameObject.activeSelf);
+		Assert.False(Active(result, "levelupPopup"));
 		Assert.Null(PlayerInfoManager.Instance.lastBattleResult);
 	}
 

@@ -59,11 +59,6 @@ public class FightTests : GameHost
 		return Object.FindObjectsOfType<ListItemKillFeed>().Select(f => Text(f, "killerText") + ">" + Text(f, "victimText")).ToArray();
 	}
 
-	static bool Shown(UIViewFeedHUD feed, string icon)
-	{
-		return SceneKit.Get<RectTransform>(feed, icon).gameObject.activeSelf;
-	}
-
 	[Fact]
 	public void AKillInTheFightScoresFeedsAndTheVictimRespawnsShielded()
 	{
@@ -91,9 +86,9 @@ public class FightTests : GameHost
 		Assert.Equal(100, Arena.Hp(bot));
 		EngineHost.RunFor(1f);
 		Assert.Equal(State.ALIVE, bot.CurrentState);
-		Assert.True(SceneKit.Get<Transform>(bot.GetComponent<CharacterHealth>(), "shieldVisual").gameObject.activeSelf);
+		Assert.True(Active(bot.GetComponent<CharacterHealth>(), "shieldVisual"));
 		EngineHost.RunFor(1f);
-		Assert.False(SceneKit.Get<Transform>(bot.GetComponent<CharacterHealth>(), "shieldVisual").gameObject.activeSelf);
+		Assert.False(Active(bot.GetComponent<CharacterHealth>(), "shieldVisual"));
 	}
 
 	[Fact]
@@ -197,10 +192,10 @@ public class FightTests : GameHost
 		{
 			string text = string.Format(Local("UI.Ingame.announce_kill"), "Bot " + i);
 			Assert.True(EngineHost.RunUntil(() => Text(feed, "announceText") == text, 45));
-			Assert.Equal(icons.Select(n => n == icons[i - 1]), icons.Select(n => Shown(feed, n)));
+			Assert.Equal(icons.Select(n => n == icons[i - 1]), icons.Select(n => Active(feed, n)));
 		}
 		EngineHost.RunFor(2.6f);
-		Assert.False(SceneKit.Get<RectTransform>(feed, "announceHUD").gameObject.activeSelf);
+		Assert.False(Active(feed, "announceHUD"));
 
 		EngineHost.RunFor(6f); // the bots are back
 		Arena.Place(c[1], 30, 30);
@@ -209,8 +204,8 @@ public class FightTests : GameHost
 		Arena.Shoot(c[1], 2);
 		Assert.Equal(State.DYING, me.CurrentState);
 		Assert.Equal(string.Format(Local("UI.Ingame.announce_death"), "Bot 1"), Text(feed, "announceText"));
-		Assert.True(Shown(feed, "announceDeathIcon"));
-		Assert.False(Shown(feed, "announce1KillIcon"));
+		Assert.True(Active(feed, "announceDeathIcon"));
+		Assert.False(Active(feed, "announce1KillIcon"));
 		Assert.Equal("3/1/0", Text(Find<UIViewFixedHUD>(), "kdaText"));
 	}
 

@@ -34,6 +34,16 @@ public class GameHost : IDisposable
 		LoginAgain();
 	}
 
+	/// <summary>The server gives the lobby's player this hero, and the lobby selects it.</summary>
+	public void Select(string heroId)
+	{
+		Server.Players[PlayerPrefs.GetString("uuid")].Avatars.Add(heroId);
+		ServerNetworkManager.Instance.GetInventory(() => { }, () => { });
+		EngineHost.RunFor(0.5f);
+		Find<OutgameController>().SelectHero(ServerNetworkManager.Instance.HeroList.First(h => h.heroID == heroId));
+		EngineHost.RunFor(1f);
+	}
+
 	/// <summary>The lobby loaded again by the game (after a match, a language change, a binding):
 	/// its login begins behind ReadyToLogin's tamper check, as the start does.</summary>
 	public static void LoginAgain()
@@ -64,6 +74,12 @@ public class GameHost : IDisposable
 	public static string Text(object view, string field)
 	{
 		return SceneKit.Get<Text>(view, field).text;
+	}
+
+	/// <summary>Whether a view's serialized object is shown.</summary>
+	public static bool Active(object view, string field)
+	{
+		return SceneKit.Get<Component>(view, field).gameObject.activeSelf;
 	}
 
 	/// <summary>The texts of the open alerts, oldest first.</summary>

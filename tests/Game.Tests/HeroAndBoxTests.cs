@@ -24,26 +24,21 @@ public class HeroAndBoxTests : LobbyHost
 		return Cards(inventory).Single(c => Text(c, "heroNameText") == Local("Hero." + heroId));
 	}
 
-	static bool Shows(object owner, string field)
-	{
-		return SceneKit.Get<Transform>(owner, field).gameObject.activeSelf;
-	}
-
 	[Fact]
 	public void SelectingAnOwnedHeroSavesItAndChangesTheCards()
 	{
 		Returning("Bob#1234", "hero_001_soldier", "hero_002_medic");
 		EnterLobby();
 		UIPopupInventory inventory = OpenInventory();
-		Assert.True(Shows(Card(inventory, "hero_001_soldier"), "selectedButton"));
+		Assert.True(Active(Card(inventory, "hero_001_soldier"), "selectedButton"));
 
 		Card(inventory, "hero_002_medic").OnSelectButton();
 		EngineHost.RunFor(1f);
 
 		Assert.Equal("hero_002_medic", Me.SelectedHero);
 		Assert.Equal(Local("Hero.hero_002_medic"), Text(Find<UIViewOutgameMain>(), "characterNameText"));
-		Assert.True(Shows(Card(inventory, "hero_002_medic"), "selectedButton"));
-		Assert.True(Shows(Card(inventory, "hero_001_soldier"), "selectButton"));
+		Assert.True(Active(Card(inventory, "hero_002_medic"), "selectedButton"));
+		Assert.True(Active(Card(inventory, "hero_001_soldier"), "selectButton"));
 	}
 
 	[Theory]
@@ -64,8 +59,8 @@ public class HeroAndBoxTests : LobbyHost
 	{
 		EnterLobby();
 		ListItemHero gunner = Card(OpenInventory(), "hero_003_gunner");
-		Assert.True(Shows(gunner, "notAvailButton"));
-		Assert.False(Shows(gunner, "selectButton"));
+		Assert.True(Active(gunner, "notAvailButton"));
+		Assert.False(Active(gunner, "selectButton"));
 
 		gunner.OnSelectButton();
 		EngineHost.RunFor(1f);
@@ -90,13 +85,13 @@ public class HeroAndBoxTests : LobbyHost
 		Assert.Equal(Local("UI.Message.character_new"), Text(opened, "infoText"));
 		Assert.Equal(Local("Hero.hero_003_gunner"), Text(SceneKit.Get<ListItemHero>(opened, "heroItem"), "heroNameText"));
 		Assert.Equal("0", Text(Find<UIViewOutgameMain>(), "boxText"));
-		Assert.True(Shows(Card(inventory, "hero_003_gunner"), "selectButton"));
-		Assert.True(Shows(Find<UIViewOutgameMain>(), "alertForInventory"));
-		Assert.True(Shows(inventory, "alertForHeroTab"));
+		Assert.True(Active(Card(inventory, "hero_003_gunner"), "selectButton"));
+		Assert.True(Active(Find<UIViewOutgameMain>(), "alertForInventory"));
+		Assert.True(Active(inventory, "alertForHeroTab"));
 
 		Card(inventory, "hero_003_gunner").OnSelectButton();
 		EngineHost.RunFor(1f);
-		Assert.False(Shows(inventory, "alertForHeroTab"));
+		Assert.False(Active(inventory, "alertForHeroTab"));
 
 		me.Boxes = 1; // a box only the server knows of: the lobby, with none, must not ask for it
 		inventory.OnBoxOpenButton();

@@ -13,11 +13,6 @@ public class HudTests : GameHost
 		MatchScene.Register();
 	}
 
-	static bool Active(object view, string field)
-	{
-		return SceneKit.Get<Component>(view, field).gameObject.activeSelf;
-	}
-
 	static FloatingHUDItemHP Bar(CharacterState c, bool additional = false)
 	{
 		return Object.FindObjectsOfType<FloatingHUDItemHP>().Single(i => i.Target.gameObject == c.gameObject && SceneKit.Get<bool>(i, "isAdditionalHP") == additional);

@@ -53,12 +53,12 @@ public class LobbyMiscTests : GameHost
 		UIViewOutgameMain main = Find<UIViewOutgameMain>();
 		main.OnNewsLinkButton();
 		Assert.Equal(new[] { "https://news.example/2" }, EngineHost.OpenedURLs);
-		Assert.False(SceneKit.Get<Transform>(main, "newsButton").gameObject.activeSelf);
+		Assert.False(Active(main, "newsButton"));
 
 		EnterLobby();
-		Assert.False(SceneKit.Get<UIPopupNews>(Find<OutgameController>(), "uiPopupNews").gameObject.activeSelf);
+		Assert.False(Active(Find<OutgameController>(), "uiPopupNews"));
 		Assert.Empty(Alerts());
-		Assert.False(SceneKit.Get<Transform>(Find<UIViewOutgameMain>(), "newsButton").gameObject.activeSelf);
+		Assert.False(Active(Find<UIViewOutgameMain>(), "newsButton"));
 	}
 
 	// Job 11

@@ -30,15 +30,6 @@ public class MatchFlowTests : GameHost
 	}
 
 	/// <summary>The server gives the player the hero (the lobby reloads its inventory); the lobby selects it.</summary>
-	void Select(string heroId)
-	{
-		Server.Players[PlayerPrefs.GetString("uuid")].Avatars.Add(heroId);
-		ServerNetworkManager.Instance.GetInventory(() => { }, () => { });
-		EngineHost.RunFor(0.5f);
-		Find<OutgameController>().SelectHero(ServerNetworkManager.Instance.HeroList.First(h => h.heroID == heroId));
-		EngineHost.RunFor(1f);
-	}
-
 	static AudioSource Music(string field)
 	{
 		return SceneKit.Get<AudioSource>(SoundManager.Instance, field);
@@ -117,7 +108,7 @@ public class MatchFlowTests : GameHost
 		Assert.Equal("Map_03", MatchScene.LoadedMap);
 		Assert.Equal(string.Format(Local("UI.Ingame.GameId"), "Friend#1234"), Text(Find<UIViewFixedHUD>(), "gameIDText"));
 		EngineHost.RunFrames(2);
-		Assert.True(SceneKit.Get<RectTransform>(Find<UIViewFixedHUD>(), "teamScoreHUD").gameObject.activeSelf); // the room decided the mode
+		Assert.True(Active(Find<UIViewFixedHUD>(), "teamScoreHUD")); // the room decided the mode
 	}
 
 	[Fact]
@@ -231,10 +222,10 @@ public class MatchFlowTests : GameHost
 		Assert.True(MatchScene.RunSecondsUntil(() => MatchScene.Timer.CalcTimeToShow() == 30));
 		Assert.True(Music("bgm30").isPlaying);
 		Assert.Equal(vibrations + 1, EngineHost.VibrateCount);
-		Assert.True(SceneKit.Get<RectTransform>(hud, "SecsLeft30HUD").gameObject.activeSelf);
+		Assert.True(Active(hud, "SecsLeft30HUD"));
 		Assert.Equal(string.Format(Local("UI.Ingame.LeftTime"), 30), Text(hud, "SecsLeft30Text"));
 		MatchScene.RunSecondsUntil(() => MatchScene.Timer.CalcTimeToShow() == 29);
-		Assert.False(SceneKit.Get<RectTransform>(hud, "SecsLeft30HUD").gameObject.activeSelf);
+		Assert.False(Active(hud, "SecsLeft30HUD"));
 	}
 
 	[Fact]

@@ -53,11 +53,7 @@ public class PropTests : GameHost
 	public void AMedicalKitHealsWithTheHealBonusUpToMaxAndComesBack()
 	{
 		EnterLobby();
-		Server.Players[PlayerPrefs.GetString("uuid")].Avatars.Add("hero_002_medic"); // bonus_heal 20
-		ServerNetworkManager.Instance.GetInventory(() => { }, () => { });
-		EngineHost.RunFor(0.5f);
-		Find<OutgameController>().SelectHero(ServerNetworkManager.Instance.HeroList.First(h => h.heroID == "hero_002_medic"));
-		EngineHost.RunFor(1f);
+		Select("hero_002_medic"); // bonus_heal 20
 		CharacterState[] c = Arena.Match(this);
 		CharacterState me = c[0], bot = c[1];
 		Arena.Place(me, 30, 34);

@@ -35,14 +35,9 @@ public class TeamTests : GameHost
 	{
 		FloatingHUDItemNickName tag = Object.FindObjectsOfType<FloatingHUDItemNickName>().Single(t => t.TargetCharacterName.gameObject == character.gameObject);
 		FollowingHUDTeamGuideLine guide = SceneKit.Get<FollowingHUDTeamGuideLine>(tag, "teamGuideLine");
-		bool ally = SceneKit.Get<Transform>(guide, "allyGuide").gameObject.activeSelf;
-		Assert.NotEqual(ally, SceneKit.Get<Transform>(guide, "enemyGuide").gameObject.activeSelf);
+		bool ally = Active(guide, "allyGuide");
+		Assert.NotEqual(ally, Active(guide, "enemyGuide"));
 		return ally;
-	}
-
-	static bool TeamScoreShown(UIViewFixedHUD hud)
-	{
-		return SceneKit.Get<RectTransform>(hud, "teamScoreHUD").gameObject.activeSelf;
 	}
 
 	[Fact]
@@ -54,7 +49,7 @@ public class TeamTests : GameHost
 		Assert.Equal(2, all.Count(c => TeamOf(c) == CharacterTeamType.TEAM_2));
 		Assert.Equal(all.Select(c => TeamOf(c) == mine), all.Select(ShowsAlly));
 		UIViewFixedHUD hud = Find<UIViewFixedHUD>();
-		Assert.True(TeamScoreShown(hud));
+		Assert.True(Active(hud, "teamScoreHUD"));
 
 		Assert.True(MatchScene.RunUntilTimer(Mode.FIGHTING));
 		Kill(all.First(c => TeamOf(c) != mine), 0);
@@ -97,7 +92,7 @@ public class TeamTests : GameHost
 		CharacterState[] all = EnterWithFourCharacters(GameplayModeType.F4A_DEATHMATCH);
 		Assert.All(all, c => Assert.Equal(CharacterTeamType.NONE, TeamOf(c)));
 		Assert.Equal(new[] { true, false, false, false }, all.Select(ShowsAlly));
-		Assert.False(TeamScoreShown(Find<UIViewFixedHUD>()));
+		Assert.False(Active(Find<UIViewFixedHUD>(), "teamScoreHUD"));
 
 		Assert.True(MatchScene.RunUntilTimer(Mode.FIGHTING));
 		Kill(all[1], 0);
