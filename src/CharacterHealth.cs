@@ -182,7 +182,7 @@ public class CharacterHealth : Photon.PunBehaviour
             return;
         }
 
-        photonView.owner.SetHP(characterState.characterID, Mathf.Max(photonView.owner.GetHP(characterState.characterID) + bonusAmount, maxHP));
+        photonView.owner.SetHP(characterState.characterID, Mathf.Min(photonView.owner.GetHP(characterState.characterID) + bonusAmount, maxHP));
     }
 
     public void ApplyBonusHeal(int bonusAmount)

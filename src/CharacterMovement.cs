@@ -186,8 +186,11 @@ public class CharacterMovement : Photon.PunBehaviour
         else
         {
             rigidbodyToUse.isKinematic = true;
-            rigidbodyToUse.velocity = Vector3.zero;
-            rigidbodyToUse.angularVelocity = Vector3.zero;
+            if (shouldResetVelocity)
+            {
+                rigidbodyToUse.velocity = Vector3.zero;
+                rigidbodyToUse.angularVelocity = Vector3.zero;
+            }
         }
     }
 

@@ -7,6 +7,7 @@ public class Door : MonoBehaviour {
 	private Animator animator;
 
 	private bool isCharacterStaying;
+	private bool isCheckingClosing;
 
 	[SerializeField]
 	private string interectingLayerName = "Character";
@@ -35,7 +36,7 @@ public class Door : MonoBehaviour {
 
 				Open();
 
-				StartCoroutine(CheckClosing());
+				if (!isCheckingClosing) StartCoroutine(CheckClosing());
 			}
 		}
 	}
@@ -56,6 +57,7 @@ public class Door : MonoBehaviour {
 	=====================
 	*/
 	IEnumerator CheckClosing() {
+		isCheckingClosing = true;
 		yield return new WaitForSeconds(0.5f);
 		
 		if (isCharacterStaying) {
@@ -64,6 +66,7 @@ public class Door : MonoBehaviour {
 			StartCoroutine(CheckClosing());
 		}
 		else {
+			isCheckingClosing = false;
 			Close();
 		}
 	}

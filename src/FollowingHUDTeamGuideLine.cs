@@ -41,10 +41,10 @@ public class FollowingHUDTeamGuideLine : MonoBehaviour
 
     void LateUpdate()
     {
-        if (local0thCharacterTeam == null)
+        if (local0thCharacterTeam == null && PhotonNetwork.player.TagObject != null)
         {
-            // Looked up lazily because the local character may not exist yet; this assumes
-            // TagObject already holds a GameObject once this runs.
+            // Looked up lazily because the local character may not exist yet; until TagObject
+            // holds it, neither guide is switched.
             local0thCharacterTeam = ((GameObject)PhotonNetwork.player.TagObject).GetComponent<CharacterTeam>();
         }
 

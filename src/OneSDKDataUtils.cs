@@ -51,7 +51,7 @@ public class OneSDKDataUtils
         roleInfoDict.Add("roleId", "123456");
         roleInfoDict.Add("roleName", "角色名称");
         roleInfoDict.Add("roleLevel", "10");
-        roleInfoDict.Add("roleCTimeroleCTime", "1382542569");
+        roleInfoDict.Add("roleCTime", "1382542569");
         roleInfoDict.Add("serverId", "0");
         roleInfoDict.Add("serverName", "服务器名称");
         roleInfoDict.Add("type", "enterServer");

@@ -218,21 +218,21 @@ public class OneSDKManager : MonoBehaviour {
     /// <summary>
     /// 用于判断是否已经登录
     /// </summary>
-    public void IsLogined()
+    public bool IsLogined()
     {
-        if (!CheckMethod("isLogined")) return;
+        if (!CheckMethod("isLogined")) return false;
         OutLog.LogNormal("====>>OneSDK isLogined");
-        oneSDKJO.Call("callBooleanFunction", "isLogined");
+        return oneSDKJO.Call<bool>("callBooleanFunction", "isLogined");
     }
 
     /// <summary>
     /// 获取游戏渠道号，渠道号来源于SDK中心
     /// </summary>
-    public void GetSdkChannel()
+    public string GetSdkChannel()
     {
-        if (!CheckMethod("getSdkChannel")) return;
+        if (!CheckMethod("getSdkChannel")) return null;
         OutLog.LogNormal("====>>OneSDK getSdkChannel");
-        oneSDKJO.Call("callStringFunction", "getSdkChannel"); 
+        return oneSDKJO.Call<string>("callStringFunction", "getSdkChannel"); 
     }
 
     /// <summary>

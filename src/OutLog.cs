@@ -104,7 +104,9 @@ public class OutLog : MonoBehaviour
 
 	void HandleLog(string logString, string stackTrace, LogType type)
 	{
-		// This list grows without limit, unlike the per-severity lists.
+		// Capped like the per-severity lists.
+		if(mWriteTxt.Count>maxAmount)
+			mWriteTxt.RemoveAt(0);
 		mWriteTxt.Add (logString);
 
 		// Message and stack trace become two separate entries, so a single log takes two slots

@@ -264,8 +264,8 @@ public class PropController : Photon.PunBehaviour
             if (characterHealth != null)
             {
                 // apply knockback force on the attacked character
-                Vector3 normForce = Vector3.Normalize(hitObject.transform.position - explosive.transform.position) * knockbackVerticalPower;
-                Vector3 force = new Vector3(normForce.x, knockbackHorizontalPower, normForce.z);
+                Vector3 normForce = Vector3.Normalize(hitObject.transform.position - explosive.transform.position) * knockbackHorizontalPower;
+                Vector3 force = new Vector3(normForce.x, knockbackVerticalPower, normForce.z);
                 characterHealth.ReceiveAttack(attacker, attackerCharacterID, explosive.damage, AttackMethod.EXPLOSION, force);
             }
         }

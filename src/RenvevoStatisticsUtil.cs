@@ -8,7 +8,7 @@ public class RenvevoStatisticsUtil : MonoBehaviour
     /// <summary>
     /// Where the actions are posted.
     /// </summary>
-    public static string statisticsUrl = "http://stat.game-server.example:9981/statistics";
+    public static string statisticsUrl = "https://stat.game-server.example:9981/statistics";
 
     private static RenvevoStatisticsUtil instance = null;
     public static RenvevoStatisticsUtil Instance

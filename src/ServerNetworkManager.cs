@@ -606,18 +606,19 @@ public class ServerNetworkManager : MonoBehaviour
         System.Action<OutgameController.GameCompleteResultData> onSuccess, System.Action onFailure)
     {
         Debug.Log("ServerNetworkManager.ReportGameComplete");
+        int coinBefore = this.coin;
        
         WebRequestManager.Instance.ReportBattleResult(
             battleResult, 
             
             (OutgameController.GameCompleteResultData resultData) =>
             {
-                resultData.rewardCoin = -1;
-                resultData.reachedMaxLevel = false;
-                resultData.currentElo = -1;
+                resultData.reachedMaxLevel = resultData.currentLevel >= MaxLevel;
+                resultData.currentElo = this.elo;
                 
                 this.GetInventory( () =>
                 {
+                    resultData.rewardCoin = this.coin - coinBefore;
                     if (onSuccess != null)
                     {
                         onSuccess(resultData);
@@ -800,7 +801,7 @@ public class ServerNetworkManager : MonoBehaviour
             yield return www;
             this.newsTexture = www.texture;
 
-            if (www.bytes != null)
+            if (string.IsNullOrEmpty(www.error) && www.bytes != null)
             {
                 File.WriteAllBytes(Application.persistentDataPath + "/news_" + this.newsVersion.ToString() + ".png", www.bytes);
             }

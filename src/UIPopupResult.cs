@@ -76,8 +76,8 @@ public class UIPopupResult : UIPopup
         currentLevelText.text = currentLevel.ToString();
         nextLevelText.text = nextLevel.ToString();
 
-        // Clamped to 0..1; e.g. 150 of 200 EXP gives 0.75.
-        expSlider.value = Mathf.Clamp01((float)currentEXP / (float)requiredEXP);
+        // Clamped to 0..1; e.g. 150 of 200 EXP gives 0.75, and 0 required EXP a full bar.
+        expSlider.value = requiredEXP > 0 ? Mathf.Clamp01((float)currentEXP / (float)requiredEXP) : 1f;
 
         if (!isMaxLevel)
         {
@@ -91,6 +91,9 @@ public class UIPopupResult : UIPopup
 
         rewardXPDesc.text = LanguageManager.Instance.GetTextValue("UI.Result.Xp");
         rewardXPText.text = rewardXP.ToString() + "xp";
+
+        rewardCoinDesc.text = LanguageManager.Instance.GetTextValue("UI.Result.Coin");
+        rewardCoinText.text = rewardCoin.ToString() + " coins";
 
         // Kept so the doubled amount can be shown later, e.g. 30 becomes "60 coins".
         recentCoin = rewardCoin;

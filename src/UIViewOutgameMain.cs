@@ -61,8 +61,8 @@ public class UIViewOutgameMain : MonoBehaviour
 		int max = ServerNetworkManager.Instance.MaxExp;
 		int value = ServerNetworkManager.Instance.Exp;
 
-		// A MaxExp of 0 gives an infinite or NaN ratio, and Clamp01 turns infinity into 1.
-		this.expSlider.value = Mathf.Clamp01((float)value / (float)max);
+		// A MaxExp of 0 (e.g. at the max level) shows a full bar.
+		this.expSlider.value = max > 0 ? Mathf.Clamp01((float)value / (float)max) : 1f;
 		if(ServerNetworkManager.Instance.Level < ServerNetworkManager.Instance.MaxLevel)
 			this.expText.text = string.Format("({0}/{1})", value, max);
 		else

@@ -8,8 +8,8 @@ using LitJson;
 
 public class WebRequestManager : MonoBehaviour
 {
-    public static string loginUrl = "http://login.game-server.example:9981/";
-    public static string apiUrl = "http://api.game-server.example:9981/";
+    public static string loginUrl = "https://login.game-server.example:9981/";
+    public static string apiUrl = "https://api.game-server.example:9981/";
 
     public static string nav = "v1/player/";
     private static WebRequestManager instance;
@@ -35,6 +35,7 @@ public class WebRequestManager : MonoBehaviour
     private const int timeout = 5;
 
     private Coroutine requestInventoryData = null;
+    private UnityWebRequest inventoryRequest = null;
 
     private bool retryVerifyPurchaseAndroid = false;
 
@@ -239,6 +240,7 @@ public class WebRequestManager : MonoBehaviour
         if (requestInventoryData != null)
         {
             StopCoroutine(requestInventoryData);
+            inventoryRequest.Dispose();
         }
         string _uuid = ServerNetworkManager.Instance.AuthKey;
         if (string.IsNullOrEmpty(_uuid) == true)
@@ -259,7 +261,7 @@ public class WebRequestManager : MonoBehaviour
 
         OutLog.LogNormal("Get Inventory:" + _url);
 
-        UnityWebRequest _request = UnityWebRequest.Get(_url);
+        UnityWebRequest _request = inventoryRequest = UnityWebRequest.Get(_url);
         _request.timeout = 5;
 
         yield return _request.Send();
@@ -672,6 +674,13 @@ public class WebRequestManager : MonoBehaviour
                     }
                 }
             }
+            else
+            {
+                if (onFailure != null)
+                {
+                    onFailure();
+                }
+            }
         }
 
         _request.Dispose();
@@ -828,6 +837,13 @@ public class WebRequestManager : MonoBehaviour
                     onSuccess();
                 }
             }
+            else
+            {
+                if (onFailure != null)
+                {
+                    onFailure();
+                }
+            }
         }
 
         _request.Dispose();
@@ -883,6 +899,17 @@ public class WebRequestManager : MonoBehaviour
                     _resultData.requiredEXP = (int)_data["nextExp"];
                     _resultData.rewardExp = (int)_data["rewardExp"];
                     onSuccess(_resultData);
+                }
+                else if (onFailure != null)
+                {
+                    onFailure();
+                }
+            }
+            else
+            {
+                if (onFailure != null)
+                {
+                    onFailure();
                 }
             }
         }

@@ -15,10 +15,10 @@ public class Whitecard : MonoBehaviour {
 	/// Holds for 0.25 s, fades out over 1 s using unscaled time, then destroys the object.
 	/// </summary>
 	private IEnumerator DestroyThisAfterCrossFade(){
-		yield return new WaitForSeconds(0.25f);
+		yield return new WaitForSecondsRealtime(0.25f);
 		imageToUse.CrossFadeAlpha(0, 1, true);
 
-		yield return new WaitForSeconds(1);
+		yield return new WaitForSecondsRealtime(1);
 		Destroy(this.gameObject);
 	}
 }

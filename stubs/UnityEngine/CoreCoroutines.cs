@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): what a coroutine can wait for (Coroutine, WaitForSeconds,
-// WaitForEndOfFrame, AsyncOperation, CustomYieldInstruction), resumed by the frame loop.
+// WaitForEndOfFrame, AsyncOperation, CustomYieldInstruction, WaitForSecondsRealtime), resumed by the frame loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,5 +44,13 @@ namespace UnityEngine
 		public object Current { get { return null; } }
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
+	}
+
+	// The clock has no time scale, so real time is the frame clock.
+	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		private readonly float until;
+		public WaitForSecondsRealtime(float seconds) { until = Time.realtimeSinceStartup + seconds; }
+		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
 	}
 }

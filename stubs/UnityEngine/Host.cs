@@ -32,7 +32,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Destroys every object (kept ones too) and forgets scenes, prefabs, keys, preferences,
-		/// records and the clock; the platform goes back to desktop and English.</summary>
+		/// records, the clock and the default data folder's files; the platform goes back to desktop and English.</summary>
 		public static void Reset()
 		{
 			World.Reset();
@@ -48,6 +48,7 @@ namespace UnityEngine
 			Platform = RuntimePlatform.WindowsPlayer;
 			SystemLanguage = SystemLanguage.English;
 			PersistentDataPath = DefaultDataPath();
+			if (System.IO.Directory.Exists(PersistentDataPath)) System.IO.Directory.Delete(PersistentDataPath, true);
 			if (ResetHooks != null) ResetHooks();
 		}
 

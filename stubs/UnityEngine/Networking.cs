@@ -310,8 +310,8 @@ namespace UnityEngine
         /// <summary>Null when the request succeeded.</summary>
         public string error { get { return transfer.IsCompleted ? transfer.error : null; } }
 
-        /// <summary>The downloaded bytes; null until done and when the request failed.</summary>
-        public byte[] bytes { get { return transfer.IsCompleted && transfer.error == null ? transfer.body : null; } }
+        /// <summary>The downloaded bytes (a failed request's body, or none); null until done.</summary>
+        public byte[] bytes { get { return transfer.IsCompleted ? transfer.body ?? new byte[0] : null; } }
 
         /// <summary>The downloaded image; null when nothing was downloaded.</summary>
         public Texture2D texture

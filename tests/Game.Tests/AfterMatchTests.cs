@@ -41,29 +41,43 @@ public class AfterMatchTests : GameHost
 		Assert.Equal(new[] { "30", "20", "10", "0" }, rows.Select(r => Text(r, "scoreText")));
 		Assert.Equal("2", Text(rows[1], "assistsText"));
 		Assert.Equal(Local("UI.Result.Rating"), Text(result, "ThumbnailDescText"));
-		Assert.Equal("-1", Text(result, "ThumbnailRatingText")); // the report carries no rating
+		Assert.Equal("1500", Text(result, "ThumbnailRatingText")); // the player's rating
 		Assert.Equal(string.Format(Local("UI.Result.Rank"), "1st"), Text(result, "ThumbnailRankText"));
 		Assert.Equal(0.6f, SceneKit.Get<Slider>(result, "expSlider").value, 3);
 		Assert.Equal(string.Format(Local("UI.Result.XpLeft"), 40), Text(result, "leftEXPText"));
 		Assert.Equal("60xp", Text(result, "rewardXPText"));
+		Assert.Equal(Local("UI.Result.Coin"), Text(result, "rewardCoinDesc"));
+		Assert.Equal("0 coins", Text(result, "rewardCoinText")); // the server pays no coins for a match
 		Assert.False(Active(result, "levelupPopup"));
 		Assert.Null(PlayerInfoManager.Instance.lastBattleResult);
 	}
 
 	[Fact]
-	public void AChangedLevelOpensTheLevelUpPopup()
+	public void AChangedLevelOpensTheLevelUpPopupAndTheMaxLevelShows()
 	{
+		Server.MaxLevel = 2;
 		EnterLobby();
 		BackFromMatch(GameplayModeType.F4A_DEATHMATCH, new List<BattleResult> { Row("Ann", 5, 0, true), Row("Bob") }); // 50 + 50 exp
 
 		UIPopupResult result = ResultPopup();
 		Assert.Equal("2", Text(result, "currentLevelText"));
 		Assert.Equal("3", Text(result, "nextLevelText"));
-		Assert.Equal(string.Format(Local("UI.Result.XpLeft"), 200), Text(result, "leftEXPText"));
+		Assert.Equal(Local("UI.Result.MaxLevel"), Text(result, "leftEXPText"));
 		UIPopupLevelup levelup = SceneKit.Get<UIPopupLevelup>(result, "levelupPopup");
 		Assert.True(levelup.gameObject.activeSelf);
 		Assert.Equal("LEVEL 2", Text(levelup, "newLevelText"));
 		Assert.Equal(string.Format(Local("UI.Levelup.Reward"), 1), Text(levelup, "rewardDescText"));
+	}
+
+	[Fact]
+	public void AReportTheServerRefusesFails()
+	{
+		EnterLobby();
+		Server.Players.Clear(); // the server no longer knows the player
+		bool failed = false;
+		ServerNetworkManager.Instance.ReportGameComplete("{\"rank\":1}", 1, 2, 1500, 1, data => { }, () => failed = true);
+		EngineHost.RunFor(1f);
+		Assert.True(failed);
 	}
 
 	[Theory]

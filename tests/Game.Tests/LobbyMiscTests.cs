@@ -43,6 +43,7 @@ public class LobbyMiscTests : GameHost
 		Assert.NotNull(GameHost.Alert(SeasonAlert()));
 		news.OnLinkButton();
 		Assert.Equal(new[] { "https://news.example/2" }, EngineHost.OpenedURLs);
+		Assert.False(System.IO.File.Exists(Application.persistentDataPath + "/news_2.png")); // the image's download failed
 	}
 
 	[Fact]

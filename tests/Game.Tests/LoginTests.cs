@@ -130,6 +130,19 @@ public class LoginTests : LobbyHost
 		Assert.Equal(name, Text(option, "nickName"));
 	}
 
+	[Fact]
+	public void ANicknameTheServerRefusesAlerts()
+	{
+		EnterLobby();
+		Server.Players.Clear(); // the server no longer knows the player
+		UIPopupNickname popup = Find<UIPopupNickname>();
+		SceneKit.Get<InputField>(popup, "textField").text = "Ann 2";
+		popup.OnChangeButton();
+		EngineHost.RunFor(1f);
+		Assert.Equal(Local("UI.Message.nickname_change_failed"), Alerts().Last());
+		Assert.False(Loading);
+	}
+
 	[Theory]
 	[InlineData("")]
 	[InlineData("a")]

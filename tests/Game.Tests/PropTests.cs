@@ -42,7 +42,7 @@ public class PropTests : GameHost
 		Assert.Empty(Object.FindObjectsOfType<Explosive>());
 		Assert.Equal(50, Arena.Hp(bot));
 		Assert.Equal(110, Arena.Hp(me));
-		Assert.Equal(new Vector3(-7, 5, 0), bot.GetComponent<Rigidbody>().velocity);
+		Assert.Equal(new Vector3(-5, 7, 0), bot.GetComponent<Rigidbody>().velocity);
 		EngineHost.RunFor(2.5f);
 		Assert.Empty(Object.FindObjectsOfType<Explosive>());
 		EngineHost.RunFor(2f);

@@ -99,6 +99,20 @@ public class ShopTests : LobbyHost
 	}
 
 	[Fact]
+	public void AReceiptTheServerRefusesAlerts()
+	{
+		EngineHost.Platform = RuntimePlatform.IPhonePlayer;
+		AppStore.PayNext("receipt-coins_600");
+		EnterLobby();
+		Server.Players.Clear(); // the server no longer knows the player
+		OpenShop(1);
+		Items<ListItemCoin>("coinListParentTransform")[0].OnPurchaseButton();
+		EngineHost.RunFor(1f);
+		Assert.False(Loading);
+		Assert.Equal("Error. Your purchase information is invalid.", Alerts().Last());
+	}
+
+	[Fact]
 	public void ACouponReloadsTheInventoryThanksAndCloses()
 	{
 		EnterLobby();
