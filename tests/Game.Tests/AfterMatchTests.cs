@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 9: back in the lobby after a match (battle result, result popup, level-up, review, achievements).
+// Back in the lobby after a match (battle result, result popup, level-up, review, achievements).
 public class AfterMatchTests : GameHost
 {
 	static BattleResult Row(string name, int kills = 0, int assists = 0, bool mine = false)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 22: a door of the map opens for characters and closes after the last one leaves.
+// A door of the map opens for characters and closes after the last one leaves.
 public class DoorTests : GameHost
 {
 	readonly CharacterState me;

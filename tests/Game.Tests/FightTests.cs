@@ -46,7 +46,7 @@ public static class Arena
 	}
 }
 
-// Job 18: fire, hit, kill, score, feed, announce, die and respawn.
+// Fire, hit, kill, score, feed, announce, die and respawn.
 public class FightTests : GameHost
 {
 	public FightTests()
@@ -230,7 +230,7 @@ public class FightTests : GameHost
 		Assert.Equal(40, Arena.Hp(bot));
 	}
 
-	// Job 20: the dead zone.
+	// The dead zone.
 	[Fact]
 	public void FallingBelowTheDeadZoneKills()
 	{

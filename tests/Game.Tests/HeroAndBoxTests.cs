@@ -3,7 +3,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// Jobs 3 (heroes) and 4 (opening a box).
+// Heroes and opening a box.
 public class HeroAndBoxTests : LobbyHost
 {
 	static UIPopupInventory OpenInventory()

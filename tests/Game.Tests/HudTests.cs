@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using Mode = TimeController.TimerModeType;
 
-// Job 21: the fixed, floating, feed, emoticon and scoreboard HUDs.
+// The fixed, floating, feed, emoticon and scoreboard HUDs.
 public class HudTests : GameHost
 {
 	public HudTests()

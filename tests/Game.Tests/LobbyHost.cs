@@ -3,7 +3,7 @@ using GameServer;
 using UnityEngine;
 
 /// <summary>
-/// The lobby jobs' host: GameHost with the lobby's alert button, screen and a player the server
+/// The lobby tests' host: GameHost with the lobby's alert button, screen and a player the server
 /// already knows.
 /// </summary>
 public class LobbyHost : GameHost

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 10 to 14: news and season alerts, the back key, binding, free coins, localization at start.
+// News and season alerts, the back key, binding, free coins, localization at start.
 public class LobbyMiscTests : GameHost
 {
 	string Uuid
@@ -30,7 +30,6 @@ public class LobbyMiscTests : GameHost
 		return Find<UIViewOutgameMain>().transform.Find(name);
 	}
 
-	// Job 10
 	[Fact]
 	public void EnteringShowsNewsAndSeasonAlertsAndTheNewsLinkOpens()
 	{
@@ -62,7 +61,6 @@ public class LobbyMiscTests : GameHost
 		Assert.False(Active(Find<UIViewOutgameMain>(), "newsButton"));
 	}
 
-	// Job 11
 	[Fact]
 	public void TheBackKeyAsksToQuitAndYesQuits()
 	{
@@ -90,7 +88,6 @@ public class LobbyMiscTests : GameHost
 		Assert.Equal(0, EngineHost.QuitCount);
 	}
 
-	// Job 12
 	static void BindFromTheOptions()
 	{
 		UIPopupOption option = GameHost.Popup<UIPopupOption>();
@@ -124,7 +121,6 @@ public class LobbyMiscTests : GameHost
 		Assert.Equal(0, SceneChangeManager.Instance.NumberOfSceneChanges);
 	}
 
-	// Job 13
 	[Fact]
 	public void FreeCoinThanksWithTheAmountThenReloadsTheInventory()
 	{
@@ -149,7 +145,6 @@ public class LobbyMiscTests : GameHost
 		Assert.False(UIManager.Instance.IsCanvasShowing("Loading Canvas"));
 	}
 
-	// Job 14
 	[Fact]
 	public void AChineseDeviceStartsInSimplifiedChinese()
 	{

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 1 (log in) and 2 (nickname).
+// Logging in and the nickname.
 public class LoginTests : LobbyHost
 {
 	[Fact]

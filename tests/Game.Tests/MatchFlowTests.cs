@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using Mode = TimeController.TimerModeType;
 
-// Jobs 15 (entering a match) and 16 (the match timer, back to the lobby).
+// Entering a match, the match timer and back to the lobby.
 public class MatchFlowTests : GameHost
 {
 	public MatchFlowTests()

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 7: the option popup (sound, music, vibration, language, ID, log panel).
+// The option popup (sound, music, vibration, language, ID, log panel).
 public class OptionsTests : GameHost
 {
 	static UIPopupOption OpenOptions()

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using State = CharacterStateType;
 
-// Job 19: explosive boxes, medical kits, random item boxes and mines.
+// Explosive boxes, medical kits, random item boxes and mines.
 public class PropTests : GameHost
 {
 	public PropTests()

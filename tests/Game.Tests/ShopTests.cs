@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 5 (shop) and 6 (coupon).
+// The shop and the coupon.
 public class ShopTests : LobbyHost
 {
 	static UIPopupShop OpenShop(int tab)

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 8: starting a match from the lobby (start popup, mode select, friend join).
+// Starting a match from the lobby (start popup, mode select, friend join).
 public class StartMatchTests : GameHost
 {
 	string[] CombatStatistics()

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Mode = TimeController.TimerModeType;
 
-// Job 17: teams in team deathmatch.
+// Teams in team deathmatch.
 public class TeamTests : GameHost
 {
 	public TeamTests()
