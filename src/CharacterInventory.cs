@@ -72,8 +72,8 @@ public class CharacterInventory : Photon.PunBehaviour
             return;
         }
 
-        int currentWeaponId = CurrentWeaponId;
-        if (weaponList[currentWeaponId].isMechWeapon)
+        int weaponId = CurrentWeaponId;
+        if (weaponList[weaponId].isMechWeapon)
         {
             for (int i = 0; i < weaponList.Count; ++i)
             {
@@ -87,19 +87,19 @@ public class CharacterInventory : Photon.PunBehaviour
                 }
             }
         }
-        else if (weaponList[currentWeaponId].TryShoot(false))
+        else if (weaponList[weaponId].TryShoot(false))
         {
-            UseAmmo(weaponList[currentWeaponId]);
-            photonView.RPC("RPCUseWeaponGenerateProjectile", PhotonTargets.All, currentWeaponId);
+            UseAmmo(weaponList[weaponId]);
+            photonView.RPC("RPCUseWeaponGenerateProjectile", PhotonTargets.All, weaponId);
         }
 
-        if (!CheckAmmo(weaponList[currentWeaponId]))
+        if (!CheckAmmo(weaponList[weaponId]))
         {
-            int lastWeaponId = currentWeaponId;
+            int lastWeaponId = weaponId;
             List<Weapon> nonEmptyWeaponList = weaponList.Where(n => CheckAmmo(n) == true).ToList();
-            currentWeaponId = weaponList.IndexOf(nonEmptyWeaponList.Last(n => n.isMechWeapon == false));
-            weaponList[currentWeaponId].PreDelayByPreviousWeapon = weaponList[lastWeaponId].PostDelay;
-            PhotonNetwork.player.SetCurrentWeapon(characterState.characterID, currentWeaponId);
+            weaponId = weaponList.IndexOf(nonEmptyWeaponList.Last(n => n.isMechWeapon == false));
+            weaponList[weaponId].PreDelayByPreviousWeapon = weaponList[lastWeaponId].PostDelay;
+            PhotonNetwork.player.SetCurrentWeapon(characterState.characterID, weaponId);
         }
     }
 

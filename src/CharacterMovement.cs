@@ -154,9 +154,9 @@ public class CharacterMovement : Photon.PunBehaviour
     void CheckGroundStatus()
     {
         RaycastHit hitInfo;
-        var bottomSphereCenter = rigidbodyToUse.position + new Vector3(0.0f, colliderToUse.height - colliderToUse.radius, 0.0f);
-        var topSphereCenter = rigidbodyToUse.position + new Vector3(0.0f, colliderToUse.radius, 0.0f) + new Vector3(0.0f, groundCheckDistance, 0.0f);
-        bool hitOccured = Physics.CapsuleCast(bottomSphereCenter, topSphereCenter, colliderToUse.radius, Vector3.down, out hitInfo,
+        var topSphereCenter = rigidbodyToUse.position + new Vector3(0.0f, colliderToUse.height - colliderToUse.radius, 0.0f);
+        var bottomSphereCenter = rigidbodyToUse.position + new Vector3(0.0f, colliderToUse.radius, 0.0f) + new Vector3(0.0f, groundCheckDistance, 0.0f);
+        bool hitOccured = Physics.CapsuleCast(topSphereCenter, bottomSphereCenter, colliderToUse.radius, Vector3.down, out hitInfo,
         groundCheckDistance + groundCheckDistance
         );
 

@@ -62,12 +62,12 @@ public class CharacterName : PunBehaviour {
 
 		// Slot 2 of the instantiation data is the character ID: 0 is the player's own character,
 		// and any other value is a bot number used for the "Bot.N" name lookup.
-		int isAI = (int) photonView.instantiationData[2];
+		int characterID = (int) photonView.instantiationData[2];
 
 		if (info.sender != PhotonNetwork.player) {
-			if (isAI != 0) {
-				gameObject.name = string.Format("Character (Remote AI, {0} (Of player {1}))", isAI, identifier);
-				nickname = LanguageManager.Instance.GetTextValue("Bot." + isAI);
+			if (characterID != 0) {
+				gameObject.name = string.Format("Character (Remote AI, {0} (Of player {1}))", characterID, identifier);
+				nickname = LanguageManager.Instance.GetTextValue("Bot." + characterID);
 			}
 			else {
 				gameObject.name = string.Format("Character (Remote, {0})", identifier);
@@ -78,9 +78,9 @@ public class CharacterName : PunBehaviour {
 			}
 		}
 		else {
-			if (isAI != 0) {
-				gameObject.name = string.Format("Character (Local AI, {0} (Of player {1}))", isAI, identifier);
-				nickname = LanguageManager.Instance.GetTextValue("Bot." + isAI);
+			if (characterID != 0) {
+				gameObject.name = string.Format("Character (Local AI, {0} (Of player {1}))", characterID, identifier);
+				nickname = LanguageManager.Instance.GetTextValue("Bot." + characterID);
 			}
 			else {
 				gameObject.name = string.Format("Character (Local, {0})", identifier);

@@ -59,21 +59,21 @@ public class ListItemHero : MonoBehaviour
 
         heroNameText.text = LanguageManager.Instance.GetTextValue("Hero." + heroModel.heroID);
 
-        string tempString = string.Empty;
+        string description = string.Empty;
 
         // Each bonus becomes one line; its localized text is a format string taking the bonus
         // value.
         foreach (KeyValuePair<string, int> pair in heroModel.bonusList)
         {
-            tempString += ("◎ " + string.Format(LanguageManager.Instance.GetTextValue("Bonus." + pair.Key), pair.Value)) + "\n";
+            description += ("◎ " + string.Format(LanguageManager.Instance.GetTextValue("Bonus." + pair.Key), pair.Value)) + "\n";
         }
         // With no bonuses a single "none" line is shown instead of an empty description.
         if (heroModel.bonusList.Count == 0)
         {
-            tempString += "◎ " + LanguageManager.Instance.GetTextValue("Bonus.None");
+            description += "◎ " + LanguageManager.Instance.GetTextValue("Bonus.None");
         }
 
-        heroDescText.text = tempString;
+        heroDescText.text = description;
 
         // An unknown rank string matches no case and leaves the plate colour and rank text from
         // the last update.

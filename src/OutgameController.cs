@@ -153,16 +153,16 @@ public class OutgameController : MonoBehaviour
     //评分功能
 	public void CheckReviews()
 	{
-		int playTime = 0;
+		int playCount = 0;
 		if (PlayerPrefs.HasKey("stat_play_count"))
 		{
-			playTime = PlayerPrefs.GetInt("stat_play_count");
+			playCount = PlayerPrefs.GetInt("stat_play_count");
 		}
-		PlayerPrefs.SetInt("stat_play_count", ++playTime);
-		Debug.Log("OutgameController.Playcount: " + playTime);
+		PlayerPrefs.SetInt("stat_play_count", ++playCount);
+		Debug.Log("OutgameController.Playcount: " + playCount);
 
 		// 최초 2판 이상 해야 리뷰하게 시킨다.
-		if (playTime == 3 || playTime == 7 || playTime == 15)
+		if (playCount == 3 || playCount == 7 || playCount == 15)
 		{
 
 			if (!PlayerPrefs.HasKey("is_reviewed_market"))

@@ -41,12 +41,12 @@ public class PlayerProfileInfo{
 				JsonData _json=(JsonData)_avatarsJson[i];
 				
 				string _heroID=_json["name"].ToString();
-				HeroModel _fullCache=ServerNetworkManager.Instance.HeroList.Find(w=>w.heroID==_heroID);
+				HeroModel _hero=ServerNetworkManager.Instance.HeroList.Find(w=>w.heroID==_heroID);
 				
-				if(_fullCache!=null)
+				if(_hero!=null)
 				{
 					
-					_avatars.Add(_fullCache);
+					_avatars.Add(_hero);
 				}		
 				
 			}

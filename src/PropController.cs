@@ -32,13 +32,13 @@ public class PropController : Photon.PunBehaviour
 		this.photonView.RPC("RPCHeal", PhotonTargets.MasterClient, identifier, targetPlayer.ID, targetPlayerCharacterID);
 	}
 
-	private void HealVisual(int identifier, int targetPlayer, int targetPlayerCharacterID)
+	private void HealVisual(int identifier, int targetPlayerID, int targetPlayerCharacterID)
 	{
-		this.photonView.RPC("RPCHealVisual", PhotonTargets.All, identifier, targetPlayer, targetPlayerCharacterID);
+		this.photonView.RPC("RPCHealVisual", PhotonTargets.All, identifier, targetPlayerID, targetPlayerCharacterID);
 	}
 
 	[PunRPC]
-	private void RPCHeal(int identifier, int targetPlayer, int targetPlayerCharacterID)
+	private void RPCHeal(int identifier, int targetPlayerID, int targetPlayerCharacterID)
 	{
 		if (PhotonNetwork.isMasterClient == false)
 		{
@@ -56,11 +56,11 @@ public class PropController : Photon.PunBehaviour
 
 		medicalKit.isHealing = true;
 
-		HealVisual(identifier, targetPlayer, targetPlayerCharacterID);
+		HealVisual(identifier, targetPlayerID, targetPlayerCharacterID);
 
 		foreach (PhotonPlayer player in PhotonNetwork.playerList)
 		{
-			if (player.ID == targetPlayer)
+			if (player.ID == targetPlayerID)
 			{
 				if (targetPlayerCharacterID == 0)
 				{
@@ -84,13 +84,13 @@ public class PropController : Photon.PunBehaviour
 	}
 
 	[PunRPC]
-	private void RPCHealVisual(int identifier, int targetPlayer, int targetPlayerCharacterID)
+	private void RPCHealVisual(int identifier, int targetPlayerID, int targetPlayerCharacterID)
 	{
 		MedicalKit medicalKit = MedicalKitWithIdentifier(identifier);
 
 		foreach (PhotonPlayer player in PhotonNetwork.playerList)
 		{
-			if (player.ID == targetPlayer)
+			if (player.ID == targetPlayerID)
 			{
 				if (targetPlayerCharacterID == 0)
 				{

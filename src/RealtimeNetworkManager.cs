@@ -178,12 +178,12 @@ public class RealtimeNetworkManager : Photon.PunBehaviour
 
 		// The player's properties outlive a room: the last match's teams, states and scores of each
 		// character must not carry over into this one.
-		Hashtable lastMatch = new Hashtable();
+		Hashtable propertiesToClear = new Hashtable();
 		foreach (object key in PhotonNetwork.player.CustomProperties.Keys)
 		{
-			lastMatch[key] = null;
+			propertiesToClear[key] = null;
 		}
-		PhotonNetwork.player.SetCustomProperties(lastMatch);
+		PhotonNetwork.player.SetCustomProperties(propertiesToClear);
 
 		if (PhotonNetwork.connected)
 		{

@@ -283,9 +283,9 @@ public class SpawnController : MonoBehaviour
 			{
 				bool isInstantiateRequired = true;
 
-				MedicalKit[] medicalKit = FindObjectsOfType<MedicalKit> ();
+				MedicalKit[] medicalKits = FindObjectsOfType<MedicalKit> ();
 
-				foreach (MedicalKit kit in medicalKit)
+				foreach (MedicalKit kit in medicalKits)
 				{
 					if (kit.Identifier == identifier)
 					{
@@ -374,26 +374,26 @@ public class SpawnController : MonoBehaviour
 	private void SpawnCharacter()
 	{
 		Vector3 pos = characterPositions[UnityEngine.Random.Range (0, characterPositions.Count)].position;
-		GameObject gameObject = PhotonNetwork.Instantiate (characterPrefabName, pos, Quaternion.identity, 0, new object[] { PlayerInfoManager.Instance.GetPhotonCharacterSkin(), PlayerInfoManager.Instance.GetPhotonCharacterStat(), 0 });
+		GameObject character = PhotonNetwork.Instantiate (characterPrefabName, pos, Quaternion.identity, 0, new object[] { PlayerInfoManager.Instance.GetPhotonCharacterSkin(), PlayerInfoManager.Instance.GetPhotonCharacterStat(), 0 });
 		ScoreExtensions.SetKillCount (PhotonNetwork.player, 0, 0);
 		ScoreExtensions.SetDieCount (PhotonNetwork.player, 0, 0);
 		ScoreExtensions.SetAssistCount (PhotonNetwork.player, 0, 0);
 		ScoreExtensions.SetScore (PhotonNetwork.player, 0, 0);
 
-        ResetCharacter(gameObject.transform, pos);
+        ResetCharacter(character.transform, pos);
 	}
 
 	private void SpawnAICharacter(int id)
 	{
 		Vector3 pos = this.characterPositions[UnityEngine.Random.Range (0, this.characterPositions.Count)].position;
-		int heroIdToSpawn = (aiCharacterSeed + id) % aiCharacterHeroIDs.Count;
-        GameObject gameObject = PhotonNetwork.Instantiate(this.characterPrefabName, pos, Quaternion.identity, 0, new object[] { new Dictionary<string, string>() { { "skinName", aiCharacterHeroIDs[heroIdToSpawn] } }, new Dictionary<string, int>(), id });
+		int heroIndex = (aiCharacterSeed + id) % aiCharacterHeroIDs.Count;
+        GameObject character = PhotonNetwork.Instantiate(this.characterPrefabName, pos, Quaternion.identity, 0, new object[] { new Dictionary<string, string>() { { "skinName", aiCharacterHeroIDs[heroIndex] } }, new Dictionary<string, int>(), id });
         ScoreExtensions.SetKillCount (PhotonNetwork.player, id, 0);
 		ScoreExtensions.SetDieCount (PhotonNetwork.player, id, 0);
 		ScoreExtensions.SetAssistCount (PhotonNetwork.player, id, 0);
 		ScoreExtensions.SetScore (PhotonNetwork.player, id, 0);
 
-        ResetCharacter(gameObject.transform, pos);
+        ResetCharacter(character.transform, pos);
 	}
 
 	public void RespawnCharacter(Transform characterTransform)

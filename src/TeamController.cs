@@ -125,9 +125,9 @@ public class TeamController : Photon.PunBehaviour
 				return;
 			}
 			
-			CharacterTeam target2 = listOfCharacterTeam.OrderByDescending(n => n.GetComponent<PhotonView>().viewID).First();
-			target2.Team = CharacterTeamType.NONE;
-			Debug.Log("TeamController.AssignTeam: Reset " + target2.GetComponent<CharacterName>().NickName + "'s team.");
+			CharacterTeam characterToReset = listOfCharacterTeam.OrderByDescending(n => n.GetComponent<PhotonView>().viewID).First();
+			characterToReset.Team = CharacterTeamType.NONE;
+			Debug.Log("TeamController.AssignTeam: Reset " + characterToReset.GetComponent<CharacterName>().NickName + "'s team.");
 			AssignTeam();
 		}
 	}

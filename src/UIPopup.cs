@@ -125,8 +125,8 @@ public class UIPopup : MonoBehaviour
     private void AddBackground()
     {
         background = Instantiate(Resources.Load<Transform>("Popup Back")).gameObject;
-        GameObject reference = GameObject.Find("Popup Canvas");
-        background.transform.SetParent(reference.transform, false);
+        GameObject popupCanvas = GameObject.Find("Popup Canvas");
+        background.transform.SetParent(popupCanvas.transform, false);
         // Takes the popup's current sibling index so the backdrop sits directly behind it.
         background.transform.SetSiblingIndex(transform.GetSiblingIndex());
     }
@@ -134,8 +134,8 @@ public class UIPopup : MonoBehaviour
     private void AddWhitecard()
     {
         whitecard = Instantiate(Resources.Load<Transform>("Whitecard")).gameObject;
-        GameObject reference = GameObject.Find("Popup Canvas");
-        whitecard.transform.SetParent(reference.transform, false);
+        GameObject popupCanvas = GameObject.Find("Popup Canvas");
+        whitecard.transform.SetParent(popupCanvas.transform, false);
         // One index above the popup, so the whitecard sits in front of it.
         whitecard.transform.SetSiblingIndex(transform.GetSiblingIndex() + 1);
     }

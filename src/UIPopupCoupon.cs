@@ -15,15 +15,15 @@ public class UIPopupCoupon : UIPopup
 
     public void OnAcceptButton()
     {
-        bool temp = false;
+        bool isTooShort = false;
 
         // Codes under 12 characters are rejected locally without a request.
         if (textField.text.Length < 12)
         {
-            temp = true;
+            isTooShort = true;
         }
 
-        if (temp)
+        if (isTooShort)
         {
             UIManager.Instance.ShowAlertLocalized("UI.Message.coupon_failed");
         }

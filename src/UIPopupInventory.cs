@@ -78,9 +78,9 @@ public class UIPopupInventory : UIPopup
 
         // The second OrderBy re-sorts the whole list: owned heroes first, then by bonus count
         // descending, since the sort is stable.
-        var possessedHeroSet = ServerNetworkManager.Instance.HeroList.OrderByDescending(hero => hero.bonusList.Count).OrderBy(n => n.isPossessed == false);
+        var sortedHeroes = ServerNetworkManager.Instance.HeroList.OrderByDescending(hero => hero.bonusList.Count).OrderBy(n => n.isPossessed == false);
 
-		foreach (HeroModel heroModel in possessedHeroSet) 
+		foreach (HeroModel heroModel in sortedHeroes) 
         {
             // Hidden heroes appear only if owned, marked as not released.
             if (heroModel.isHidden == false)

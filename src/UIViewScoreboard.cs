@@ -82,8 +82,8 @@ public class UIViewScoreboard : Photon.PunBehaviour
 		// Scores ("score", "score_kill"...) and teams are the only properties the rows show.
 		foreach(object key in changedProps.Keys)
 		{
-			string name = key as string;
-			if(name != null && (name.StartsWith(ScoreExtensions.scoreKey) || name.StartsWith(TeamExtensions.teamKey)))
+			string keyName = key as string;
+			if(keyName != null && (keyName.StartsWith(ScoreExtensions.scoreKey) || keyName.StartsWith(TeamExtensions.teamKey)))
 			{
 				//wait 1 tick
 				StartCoroutine(RefreshAfter1TickCoroutine());
