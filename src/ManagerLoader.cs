@@ -11,7 +11,7 @@ public class ManagerLoader : MonoBehaviour {
 		GameObject _go=GameObject.Find("Managers");
 		if(_go==null)
 		{
-			Transform _managers=(Transform)GameObject.Instantiate(managersPrefabe);
+			Transform _managers=GameObject.Instantiate(managersPrefabe);
 			_managers.name="Managers";
 			_managers.GetComponentInChildren<OutLog>().Init();
 			

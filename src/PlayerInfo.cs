@@ -38,7 +38,7 @@ public class PlayerProfileInfo{
 			List<HeroModel> _avatars=new List<HeroModel>();
 			for(int i=0;i<_avatarsJson.Count;i++)
 			{
-				JsonData _json=(JsonData)_avatarsJson[i];
+				JsonData _json=_avatarsJson[i];
 				
 				string _heroID=_json["name"].ToString();
 				HeroModel _hero=ServerNetworkManager.Instance.HeroList.Find(w=>w.heroID==_heroID);

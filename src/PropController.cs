@@ -94,7 +94,7 @@ public class PropController : Photon.PunBehaviour
 			{
 				if (targetPlayerCharacterID == 0)
 				{
-					Transform hpAddEffect = QuickPool.PoolsManager.Spawn(medicalKit.HPAddEffectPrefab.gameObject, ((GameObject)player.TagObject).transform.position, Quaternion.Euler(0, 0, 0)).transform;
+					QuickPool.PoolsManager.Spawn(medicalKit.HPAddEffectPrefab.gameObject, ((GameObject)player.TagObject).transform.position, Quaternion.Euler(0, 0, 0));
 				}
 				else 
 				{
@@ -102,7 +102,7 @@ public class PropController : Photon.PunBehaviour
 					{
 						if (aiCharacter.characterID == targetPlayerCharacterID)
 						{
-							Transform hpAddEffect = QuickPool.PoolsManager.Spawn(medicalKit.HPAddEffectPrefab.gameObject, aiCharacter.transform.position, Quaternion.Euler(0, 0, 0)).transform;
+							QuickPool.PoolsManager.Spawn(medicalKit.HPAddEffectPrefab.gameObject, aiCharacter.transform.position, Quaternion.Euler(0, 0, 0));
 						}
 					}
 				}
@@ -189,7 +189,7 @@ public class PropController : Photon.PunBehaviour
 			{
 				if (characterID == 0)
 				{
-					Transform weaponAddEffect = QuickPool.PoolsManager.Spawn(randomItem.WeaponAddEffectPrefab.gameObject, ((GameObject)player.TagObject).transform.position, Quaternion.Euler(0, 0, 0)).transform;
+					QuickPool.PoolsManager.Spawn(randomItem.WeaponAddEffectPrefab.gameObject, ((GameObject)player.TagObject).transform.position, Quaternion.Euler(0, 0, 0));
 				}
 				else 
 				{
@@ -197,7 +197,7 @@ public class PropController : Photon.PunBehaviour
 					{
 						if (aiCharacter.characterID == characterID)
 						{
-							Transform weaponAddEffect = QuickPool.PoolsManager.Spawn(randomItem.WeaponAddEffectPrefab.gameObject, aiCharacter.transform.position, Quaternion.Euler(0, 0, 0)).transform;
+							QuickPool.PoolsManager.Spawn(randomItem.WeaponAddEffectPrefab.gameObject, aiCharacter.transform.position, Quaternion.Euler(0, 0, 0));
 						}
 					}
 				}

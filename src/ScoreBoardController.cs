@@ -134,9 +134,9 @@ public class ScoreBoardController : Photon.PunBehaviour
 
 	public override void OnPhotonCustomRoomPropertiesChanged(ExitGames.Client.Photon.Hashtable propertiesThatChanged)
 	{
-		if (propertiesThatChanged.ContainsKey("timer_mode"))
+		if (propertiesThatChanged.ContainsKey(TimeController.timerModeKey))
 		{
-			TimeController.TimerModeType timerMode = (TimeController.TimerModeType)propertiesThatChanged["timer_mode"];
+			TimeController.TimerModeType timerMode = (TimeController.TimerModeType)propertiesThatChanged[TimeController.timerModeKey];
 			if (timerMode == TimeController.TimerModeType.FIGHTING)
 			{
 				ReportStartGame ();

@@ -100,8 +100,7 @@ public class UIPopupInventory : UIPopup
             }
 		}
 
-        string text4 = LanguageManager.Instance.GetTextValue("UI.LeftBox");
-        boxCountText.text = string.Format(text4, ServerNetworkManager.Instance.Box);
+        boxCountText.text = string.Format(LanguageManager.Instance.GetTextValue("UI.LeftBox"), ServerNetworkManager.Instance.Box);
 
         RefreshAlertInfo();
     }

@@ -301,10 +301,10 @@ public class UIViewFixedHUD : Photon.PunBehaviour
 	// PUN custom room property changed callback
 	public override void OnPhotonCustomRoomPropertiesChanged(Hashtable propertiesThatChanged)
 	{
-		// A change to "C1" or either team score key triggers a score refresh one frame later.
-		if( propertiesThatChanged.ContainsKey("C1") ||
-			propertiesThatChanged.ContainsKey("team_1_score") ||
-			propertiesThatChanged.ContainsKey("team_2_score"))
+		// A change to the gameplay mode or either team score key triggers a score refresh one frame later.
+		if( propertiesThatChanged.ContainsKey(RealtimeNetworkManager.gameplayModeKey) ||
+			propertiesThatChanged.ContainsKey(TeamController.team1ScoreKey) ||
+			propertiesThatChanged.ContainsKey(TeamController.team2ScoreKey))
 		{
 			//wait 1 tick
 			StartCoroutine(UpdateTeamScoreHUDAfter1TickCoroutine());

@@ -20,8 +20,7 @@ public class UIViewFloatingHUD : MonoBehaviour
 	
 	public void AddHUDHealth(CharacterHealth owner)
 	{
-		// Instantiate returns Object, so the cast to Transform relies on the prefab field's type.
-		FloatingHUDItemHP newItem = ((Transform)Instantiate(this.HUDItemHPPrefab)).GetComponent<FloatingHUDItemHP>();
+		FloatingHUDItemHP newItem = Instantiate(this.HUDItemHPPrefab).GetComponent<FloatingHUDItemHP>();
 		newItem.Target = owner;
 		newItem.TargetState = owner.GetComponent<CharacterState>();
 		newItem.transform.name = "HUD Item HP: " + owner.transform.name;
@@ -45,7 +44,7 @@ public class UIViewFloatingHUD : MonoBehaviour
 
 	public void AddHUDAdditionalHealth(CharacterHealth owner)
 	{
-		FloatingHUDItemHP newItem = ((Transform)Instantiate(this.HUDItemAdditionalHPPrefab)).GetComponent<FloatingHUDItemHP>();
+		FloatingHUDItemHP newItem = Instantiate(this.HUDItemAdditionalHPPrefab).GetComponent<FloatingHUDItemHP>();
 		newItem.Target = owner;
 		newItem.TargetState = owner.GetComponent<CharacterState>();
 		newItem.transform.name = "HUD Item Additional HP: " + owner.transform.name;
@@ -66,7 +65,7 @@ public class UIViewFloatingHUD : MonoBehaviour
 
 	public void AddHUDCharacterName(CharacterName owner)
 	{
-		FloatingHUDItemNickName newItem = ((Transform)Instantiate(this.HUDItemNickNamePrefab)).GetComponent<FloatingHUDItemNickName>();
+		FloatingHUDItemNickName newItem = Instantiate(this.HUDItemNickNamePrefab).GetComponent<FloatingHUDItemNickName>();
 		newItem.TargetCharacterName = owner;
 		newItem.TargetCharacterTeam = owner.GetComponent<CharacterTeam>();
 		// The nickname is copied at creation, so later renames do not reach an existing tag.
@@ -89,7 +88,7 @@ public class UIViewFloatingHUD : MonoBehaviour
 
 	public void AddHUDCharacterEmoticon(CharacterEmoticon owner)
 	{
-		FloatingHUDItemEmoticon newItem = ((Transform)Instantiate(this.HUDItemEmoticonPrefab)).GetComponent<FloatingHUDItemEmoticon>();
+		FloatingHUDItemEmoticon newItem = Instantiate(this.HUDItemEmoticonPrefab).GetComponent<FloatingHUDItemEmoticon>();
 		newItem.Target = owner;
 		newItem.transform.name = "HUD Item Emoticon: " + owner.transform.name;
 		newItem.transform.SetParent(this.transform, false);

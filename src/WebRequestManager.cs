@@ -262,7 +262,7 @@ public class WebRequestManager : MonoBehaviour
         OutLog.LogNormal("Get Inventory:" + _url);
 
         UnityWebRequest _request = inventoryRequest = UnityWebRequest.Get(_url);
-        _request.timeout = 5;
+        _request.timeout = timeout;
 
         yield return _request.Send();
 
@@ -316,7 +316,7 @@ public class WebRequestManager : MonoBehaviour
         OutLog.LogNormal("Get Coin Store data:" + _url);
 
         UnityWebRequest _request = UnityWebRequest.Get(_url);
-        _request.timeout = 5;
+        _request.timeout = timeout;
 
         yield return _request.Send();
 
@@ -364,7 +364,7 @@ public class WebRequestManager : MonoBehaviour
         OutLog.LogNormal("Get Box Store data:" + _url);
 
         UnityWebRequest _request = UnityWebRequest.Get(_url);
-        _request.timeout = 5;
+        _request.timeout = timeout;
 
         yield return _request.Send();
 
@@ -412,7 +412,7 @@ public class WebRequestManager : MonoBehaviour
         OutLog.LogNormal("Buy Box:" + _url);
 
         UnityWebRequest _request = UnityWebRequest.Post(_url, string.Empty);
-        _request.timeout = 5;
+        _request.timeout = timeout;
 
         yield return _request.Send();
 
@@ -462,7 +462,7 @@ public class WebRequestManager : MonoBehaviour
         OutLog.LogNormal("Box Open:" + _url);
 
         UnityWebRequest _request = UnityWebRequest.Post(_url, string.Empty);
-        _request.timeout = 5;
+        _request.timeout = timeout;
 
         yield return _request.Send();
 
@@ -520,7 +520,7 @@ public class WebRequestManager : MonoBehaviour
         _request.uploadHandler = new UploadHandlerRaw(postBytes);
         _request.downloadHandler = new DownloadHandlerBuffer();
         _request.SetRequestHeader("Content-Type", "application/json");
-        _request.timeout = 5;
+        _request.timeout = timeout;
 
         yield return _request.Send();
 
@@ -579,7 +579,7 @@ public class WebRequestManager : MonoBehaviour
         _request.uploadHandler = new UploadHandlerRaw(postBytes);
         _request.downloadHandler = new DownloadHandlerBuffer();
         _request.SetRequestHeader("Content-Type", "application/json");
-        _request.timeout = 5;
+        _request.timeout = timeout;
 
         yield return _request.Send();
 
@@ -638,7 +638,7 @@ public class WebRequestManager : MonoBehaviour
         _request.uploadHandler = new UploadHandlerRaw(postBytes);
         _request.downloadHandler = new DownloadHandlerBuffer();
         _request.SetRequestHeader("Content-Type", "application/json");
-        _request.timeout = 5;
+        _request.timeout = timeout;
 
         yield return _request.Send();
 
@@ -713,7 +713,7 @@ public class WebRequestManager : MonoBehaviour
         _request.uploadHandler = new UploadHandlerRaw(postBytes);
         _request.downloadHandler = new DownloadHandlerBuffer();
         _request.SetRequestHeader("Content-Type", "application/json");
-        _request.timeout = 5;
+        _request.timeout = timeout;
         
         yield return _request.Send();
 
@@ -814,7 +814,7 @@ public class WebRequestManager : MonoBehaviour
         _request.uploadHandler = new UploadHandlerRaw(postBytes);
         _request.downloadHandler = new DownloadHandlerBuffer();
         _request.SetRequestHeader("Content-Type", "application/json");
-        _request.timeout = 5;
+        _request.timeout = timeout;
 
         yield return _request.Send();
 
@@ -868,7 +868,7 @@ public class WebRequestManager : MonoBehaviour
         _request.uploadHandler = new UploadHandlerRaw(postBytes);
         _request.downloadHandler = new DownloadHandlerBuffer();
         _request.SetRequestHeader("Content-Type", "application/json");
-        _request.timeout = 5;
+        _request.timeout = timeout;
 
         yield return _request.Send();
 
@@ -930,7 +930,7 @@ public class WebRequestManager : MonoBehaviour
         OutLog.LogNormal("Get Config:" + _url);
 
         UnityWebRequest _request = UnityWebRequest.Get(_url);
-        _request.timeout = 5;
+        _request.timeout = timeout;
 
         yield return _request.Send();
 
